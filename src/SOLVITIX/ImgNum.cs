@@ -227,7 +227,7 @@ namespace SOLVITIX {
 
 			for (int i = tmpLengthOffset; i < length; i++)
 			{
-				int num = _str[i - tmpLengthOffset].GetHashCode() - 48;
+				int num = _str[i - tmpLengthOffset] - 48;
 				tmpTransform = mObjs[i];
 				tmpTransform.gameObject.SetActive(true);
 

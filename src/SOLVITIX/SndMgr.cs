@@ -42,7 +42,7 @@ namespace SOLVITIX
                 return;
 
             var name = SoundData.GetPath(_type);
-            // Pause, resume, stop and query use only the file name after the last '/': "bgm/main"
+            // Pause, resume and stop use only the file name after the last '/': "bgm/main"
             // becomes "main".
             var s_idx = name.LastIndexOf('/');
             if (s_idx >= 0)
@@ -90,11 +90,8 @@ namespace SOLVITIX
             if (_type == eSOUND_TYPE.NONE || _type == eSOUND_TYPE.MAX)
                 return false;
 
-            var name = SoundData.GetPath(_type);
-            var s_idx = name.LastIndexOf('/');
-            if (s_idx >= 0)
-                name = name.Substring(s_idx + 1);
-            return Singleton<Sound>.Instance.IsPlayingBgm(name);
+            // Sound keys its loaded clips by the full Resources path.
+            return Singleton<Sound>.Instance.IsPlayingBgm(SoundData.GetPath(_type));
         }
         public static void PlayEff(eSOUND_TYPE _type, bool _loop = false)
         {

@@ -114,10 +114,9 @@ namespace SOLVITIX
 
             for (int i = nAddIndex; i < len; i++)
             {
-                // Subtracting 48 turns '0' to '9' into sprite indices 0 to 9. This relies on
-                // char.GetHashCode returning the character code. Characters other than digits or
-                // commas would index outside that range.
-                int nIndex = _str[i - nAddIndex].GetHashCode() - 48;
+                // Subtracting 48 turns '0' to '9' into sprite indices 0 to 9. Characters other than
+                // digits or commas would index outside that range.
+                int nIndex = _str[i - nAddIndex] - 48;
                 tr = mObjs[i];
                 tr.gameObject.SetActive(true);
                 v3New = tr.localPosition;

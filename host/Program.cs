@@ -1,0 +1,69 @@
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+using UnityEngine.Headless;
+
+namespace Host
+{
+	/// <summary>
+	/// The start: loads scene 0 and runs frames, obeying one typed command per line
+	/// (wait N, click PATH, touch X Y, drag X1 Y1 X2 Y2, release, key NAME, screen, quit).
+	/// Options: --language NAME (the system language, English by default), --data DIR (persistentDataPath).
+	/// </summary>
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "marble");
+			SystemLanguage lang = SystemLanguage.English;
+			for (int i = 0; i + 1 < args.Length; i += 2)
+			{
+				if (args[i] == "--data") data = args[i + 1];
+				else if (args[i] == "--language") lang = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), args[i + 1], true);
+			}
+			Directory.CreateDirectory(data);
+			Player.Reset(data);
+			Player.SystemLanguage = lang;
+			Scenes.Register();
+			Player.LoadScene(0);
+			Player.RunFrames(1);
+
+			string line;
+			while (!Player.QuitRequested && (line = Console.ReadLine()) != null)
+			{
+				string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				if (w.Length == 0 || w[0].StartsWith("#"))
+					continue;
+				switch (w[0])
+				{
+					case "wait": Player.RunFrames(int.Parse(w[1])); break;
+					case "click":
+						GameObject go = Player.Find(w[1]);
+						if (go == null) Console.WriteLine("no object " + w[1]);
+						else PlayerInput.Click(go);
+						Player.RunFrames(1);
+						break;
+					case "touch": PlayerInput.Touch(F(w[1]), F(w[2])); Player.RunFrames(1); break;
+					case "drag":
+						PlayerInput.Touch(F(w[1]), F(w[2]));
+						Player.RunFrames(1);
+						for (int s = 1; s <= 5; s++)
+						{
+							PlayerInput.Move(F(w[1]) + (F(w[3]) - F(w[1])) * s / 5, F(w[2]) + (F(w[4]) - F(w[2])) * s / 5);
+							Player.RunFrames(1);
+						}
+						break;
+					case "release": PlayerInput.Release(); Player.RunFrames(1); break;
+					case "key": PlayerInput.Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); Player.RunFrames(2); break;
+					case "screen": Console.Write(ScreenDump.Dump()); break;
+					case "quit": return 0;
+					default: Console.WriteLine("unknown command " + w[0]); break;
+				}
+			}
+			return 0;
+		}
+
+		static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+	}
+}

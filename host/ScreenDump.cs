@@ -1,0 +1,91 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.Headless;
+using SOLVITIX;
+
+namespace Host
+{
+	/// <summary>
+	/// What a player would see: the window stack, then each active object's texts, numbers and sprite names.
+	/// </summary>
+	public static class ScreenDump
+	{
+		public static List<string> Windows()
+		{
+			List<string> names = new List<string>();
+			WNDMgr mgr = Object.FindObjectOfType<WNDMgr>();
+			IList list = mgr == null ? null : typeof(WNDMgr).GetField("mList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mgr) as IList;
+			if (list != null)
+				foreach (object w in list)
+					if (w as WND != null)
+						names.Add(w.GetType().Name);
+			return names;
+		}
+
+		public static string Dump()
+		{
+			StringBuilder sb = new StringBuilder();
+			sb.AppendLine("== frame " + Time.frameCount + " ==");
+			sb.AppendLine("windows: " + string.Join(" > ", Windows()));
+			foreach (GameObject root in Player.Roots)
+				Walk(root.transform, root.name, sb);
+			return sb.ToString();
+		}
+
+		static void Walk(Transform t, string path, StringBuilder sb)
+		{
+			if (!t.gameObject.activeSelf)
+				return;
+			ImgNum num = t.GetComponent<ImgNum>();
+			if (num != null)
+			{
+				sb.AppendLine(path + ": number " + Digits(t));
+				return;
+			}
+			foreach (string item in Items(t.gameObject))
+				sb.AppendLine(path + ": " + item);
+			for (int i = 0; i < t.childCount; i++)
+				Walk(t.GetChild(i), path + "/" + t.GetChild(i).name, sb);
+		}
+
+		static IEnumerable<string> Items(GameObject go)
+		{
+			UnityEngine.UI.Text text = go.GetComponent<UnityEngine.UI.Text>();
+			if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
+				yield return "text \"" + text.text.Replace("\n", "\\n") + "\"";
+			TextMesh mesh = go.GetComponent<TextMesh>();
+			if (mesh != null && !string.IsNullOrEmpty(mesh.text))
+				yield return "text \"" + mesh.text.Replace("\n", "\\n") + "\"";
+			SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
+			if (sr != null && sr.enabled && sr.sprite != null)
+				yield return "sprite " + sr.sprite.name;
+			UnityEngine.UI.Image img = go.GetComponent<UnityEngine.UI.Image>();
+			if (img != null && img.enabled && img.sprite != null)
+				yield return "image " + img.sprite.name;
+			tk2dBaseSprite tk = go.GetComponent<tk2dBaseSprite>();
+			if (tk != null && tk.CurrentSprite != null)
+				yield return "sprite " + tk.CurrentSprite.name;
+		}
+
+		// ImgNum draws digits with the sprites string00..string09, string10 '+', string11 'x', string12 ','.
+		static string Digits(Transform t)
+		{
+			StringBuilder sb = new StringBuilder();
+			foreach (SpriteRenderer r in t.GetComponentsInChildren<SpriteRenderer>())
+				sb.Append(Glyph(r.sprite));
+			foreach (UnityEngine.UI.Image i in t.GetComponentsInChildren<UnityEngine.UI.Image>())
+				sb.Append(Glyph(i.sprite));
+			return sb.ToString();
+		}
+
+		static string Glyph(Sprite s)
+		{
+			if (s == null || !s.name.StartsWith("string") || !int.TryParse(s.name.Substring(6), out int n))
+				return "";
+			return n < 10 ? n.ToString() : n == 10 ? "+" : n == 11 ? "x" : ",";
+		}
+	}
+}

@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.Headless;
+using SOLVITIX;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+	/// <summary>
+	/// Each test plays the game through the same stand-in player as the host, from a fresh save in its own folder.
+	/// </summary>
+	public abstract class GameTest : IDisposable
+	{
+		protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "marble-test-" + Guid.NewGuid().ToString("N"));
+
+		protected GameTest()
+		{
+			Directory.CreateDirectory(DataPath);
+			Player.Reset(DataPath);
+			Host.Scenes.Register();
+			// The save is read once per process; point it at this test's folder.
+			CFile.DATA_PATH = DataPath;
+			PlayerData.Load();
+		}
+
+		/// <summary>Starts the game at scene 0 as the host does.</summary>
+		protected void Boot(SystemLanguage _lang = SystemLanguage.English)
+		{
+			Player.SystemLanguage = _lang;
+			Player.LoadScene(0);
+			Player.RunFrames(1);
+		}
+
+		protected string Screen()
+		{
+			return Host.ScreenDump.Dump();
+		}
+
+		public void Dispose()
+		{
+			Player.Reset(DataPath);
+			try { Directory.Delete(DataPath, true); } catch (IOException) { }
+		}
+	}
+}

@@ -219,7 +219,7 @@ namespace SOLVITIX
 		}
 		public float GetWarningForwardSpdScale()
 		{
-			if (Game.MODE.Equals(eMODE.NORMAL))
+			if (Game.MODE == (int)eGAME_MODE.NORMAL)
 			{
 				// Integer percent, truncated. The chain slows to half speed from 90% of capacity.
 				// mMaximumCnt must be set by InitBubbles first, or this divides by zero.
@@ -509,7 +509,7 @@ namespace SOLVITIX
 			return mMovePoints[_waypoint];
 		}
 
-		public void Init(float _delay)
+		public void Init(float _delay = 0f)
 		{
 			mState = eSTATE.MOVE;
 			mDelayFrameFairyStart = 0;
@@ -594,7 +594,7 @@ namespace SOLVITIX
 		
 		public static float GetForwardMoveBaseSpd()
 		{
-			if (Game.MODE.Equals(eMODE.NORMAL))
+			if (Game.MODE == (int)eGAME_MODE.NORMAL)
 			{
 				return Game.BALANCE_DATA.MARBLE_MOVE_SPD;
 			}
@@ -602,7 +602,7 @@ namespace SOLVITIX
 		}
 		public float GetForwardMoveSpd()
 		{
-			if (Game.MODE.Equals(eMODE.NORMAL) && IsReady)
+			if (Game.MODE == (int)eGAME_MODE.NORMAL && IsReady)
 			{
 				return Game.BALANCE_DATA.MARBLE_MOVE_SPD;
 			}
@@ -700,7 +700,7 @@ namespace SOLVITIX
 		/// </summary>
 		public void StartProcess(float _delay = 0f)
 		{
-			if (Game.MODE.Equals(eMODE.NORMAL))
+			if (Game.MODE == (int)eGAME_MODE.NORMAL)
 			{
 				// The null check keeps two update loops from running at once. StopProcess must
 				// clear the field before a restart.
@@ -2857,7 +2857,7 @@ namespace SOLVITIX
 		{
 			Game.Instance.CANNON.IsLock = false;
 			StartProcess();
-			if (Game.MODE.Equals(eMODE.NORMAL))
+			if (Game.MODE == (int)eGAME_MODE.NORMAL)
 			{
 				ForwardSpdScale = -1f;
 				Acceleration = 0;
@@ -3701,7 +3701,7 @@ namespace SOLVITIX
 			{
 				yield return EndOfFrame;
 			}
-			if (Game.MODE == eMODE.TURN)
+			if (Game.MODE == (int)eGAME_MODE.TURN)
 			{
 				for (int i = 0; i < mBubbles.Count; i++)
 				{

@@ -1086,7 +1086,7 @@ namespace SOLVITIX
             
             SndMgr.PlayEff(eSOUND_TYPE.FX_ITEM3);
 
-            var list = Game.Instance.GetCollisionBubbleList(new Vector2(x, y), radius * 0.5f);
+            var list = Game.Instance.GetCollisionBubbleList(new Vector2(x, y), radius * 0.5f, 0);
             for (int k = 0; k < list.Count; ++k)
             {
                 bubble = list[k];

@@ -1051,7 +1051,7 @@ namespace SOLVITIX
         {
             // This loads through Resources.Load directly rather than ResMgr, so the prefab must be
             // located under a Resources folder at Prefab/ChainCombo.
-            Transform newObj = GameObject.Instantiate(Resources.Load("Prefab/ChainCombo")).transform;
+            Transform newObj = ((GameObject)GameObject.Instantiate(Resources.Load("Prefab/ChainCombo"))).transform;
             newObj.SetParent(SELF);
             newObj.localScale = Vector3.one;
             newObj.localPosition = Vector3.zero;

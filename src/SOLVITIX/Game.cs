@@ -503,9 +503,9 @@ namespace SOLVITIX {
 			mBubbleMgrGroup.localPosition	= new Vector3( 0, 0, 5 );
 
 			// 첫 맵 경로 가져와 이동경로 설정
-			MapDisp[] trans	= mMapMgr.GetMapDispEditors();
+			MapDisp[] disps	= mMapMgr.GetMapDispEditors();
 			// Only the first map display is activated. Its move points drive the bubble track.
-			trans[ 0 ].gameObject.SetActive( true );
+			disps[ 0 ].gameObject.SetActive( true );
 			if( null == mBubbleMgr ) {
 				GameObject	group	= new GameObject( "1" );
 				Transform	mgr		= group.transform;
@@ -514,7 +514,7 @@ namespace SOLVITIX {
 				mgr.localPosition	= Vector3.zero;
 				mBubbleMgr	= mgr.gameObject.AddComponent<BubbleMgr>();
 			}
-			mBubbleMgr.SetMovePoints( trans[ 0 ].GetMovePoints() );
+			mBubbleMgr.SetMovePoints( disps[ 0 ].GetMovePoints() );
 		}
 		
 		public static eCOLOR_TYPE GetRandomColor() {
@@ -987,7 +987,7 @@ namespace SOLVITIX {
 			SndMgr.StopBgm( eSOUND_TYPE.BG_MISSION_COMPLETE );
 			SndMgr.StopBgm( eSOUND_TYPE.BG_MISSION_FAILED );
 
-			yield return StartCoroutine( FadeObj.Instance.FadeIn() );
+			yield return StartCoroutine( FadeObj.Instance.FadeIn( 1 ) );
 			SndMgr.Free();
 			mEffMgr.Free();
 			ResMgr.FreeAll();
@@ -1181,7 +1181,7 @@ namespace SOLVITIX {
 				// tutorial data instead of random ones.
 				mBubbleMgr.InitBubbles( TutorialData.GetMarbleTypes( mTutorialData ), TutorialData.GetMarbleColors( mTutorialData ) );
 			} else {
-				mBubbleMgr.InitBubbles();
+				mBubbleMgr.InitBubbles( null, null );
 			}
 		}
 

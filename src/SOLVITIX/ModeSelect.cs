@@ -19,7 +19,7 @@ namespace SOLVITIX
       }
       else
       {
-        Menu.ScheduleLocalNotification();
+        Menu.ScheduleLocalNotification(true);
         Singleton<WNDMgr>.Instance.SetState(WNDMgr.eSTATE.MENU);
       }
 

@@ -34,7 +34,7 @@ namespace SOLVITIX
         /// Star count, score, play time in seconds and gold earned; a null next callback hides the
         /// Next button.
         /// </summary>
-        public void Init(int _star, long _score, int _time, int _gold, System.Action _onMenu, System.Action _onRetry, System.Action _onNext)
+        public void Init(int _star, long _score, int _time, int _gold, System.Action _onMenu, System.Action _onRetry, System.Action _onNext = null)
         {
             Init(false);
 

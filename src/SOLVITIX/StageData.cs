@@ -74,7 +74,7 @@ namespace SOLVITIX
         public static StageData Get(int _mode, int _stage)
         {
             var lists = mLists;
-            if (_mode == (int)eMODE_TYPE.TURN)
+            if (_mode == (int)eGAME_MODE.TURN)
                 lists = mListTurns;
             // Out-of-range stages clamp to the first or last row; an empty table makes the lookup
             // throw.
@@ -100,15 +100,15 @@ namespace SOLVITIX
         public static List<MissionData> GetMissionDatas(StageData _data)
         {
             var datas = new List<MissionData>();
-            // Only mission types above NONE and below 26 are kept, giving zero to two missions.
+            // Only mission types above NONE and up to TERM are kept, giving zero to two missions.
             if (_data.STAGE_ID > 0)
             {
                 var m_type = MissionData.CovertType(_data.MISSION_TYPE1);
-                if (m_type > eMISSION_TYPE.NONE && (int)m_type < 26)
+                if (m_type > eMISSION_TYPE.NONE && m_type <= eMISSION_TYPE.TERM)
                     datas.Add(new MissionData(m_type, _data.MISSION_PARAM1, 0));
 
                 m_type = MissionData.CovertType(_data.MISSION_TYPE2);
-                if (m_type > eMISSION_TYPE.NONE && (int)m_type < 26)
+                if (m_type > eMISSION_TYPE.NONE && m_type <= eMISSION_TYPE.TERM)
                     datas.Add(new MissionData(m_type, _data.MISSION_PARAM2, 0));
             }
             return datas;

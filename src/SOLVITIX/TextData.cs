@@ -41,7 +41,7 @@ namespace SOLVITIX
         public static void Load(eLANGUAGE_TYPE _elang)
         {
             string src = DataMgr.LoadFile(FILE_NAME);
-            if (_elang == eLANGUAGE_TYPE.NONE)
+            if (_elang == eLANGUAGE_TYPE.none)
                 _elang = eLANGUAGE_TYPE.ko;
             Load(src, _elang);
         }

@@ -23,15 +23,27 @@ namespace SOLVITIX
         PURPLE_MAGIC,
 
         /// <summary>
-        /// Special marbles sit at 1010 and above, well away from the colour ranges.
+        /// End of the magic colours: only colours below it carry a magic icon.
         /// </summary>
+        MAGIC_TRIANGLE,
+
+        /// <summary>
+        /// Neutral (special) marbles begin here and sit at 1010 and above, well away from the
+        /// colour ranges.
+        /// </summary>
+        NEUTRAL_BEGIN = 1000,
         BLACK = 1010,
         FAIRY = 1020,
         CHAMELEON = 1030,
         BARRIER = 1040,
         IRON = 1050,
         STONE = 1060,
-        RAINBOW = 1061
+        RAINBOW = 1061,
+
+        /// <summary>
+        /// Last value that DataMgr.StringToColor searches, so every name above parses.
+        /// </summary>
+        STONE_MAGIC
 
     }
 }

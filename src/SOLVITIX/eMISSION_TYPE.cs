@@ -29,6 +29,12 @@ namespace SOLVITIX
         SCORE,
         MARBLE,
         MARBLE_MAGIC,
+
+        /// <summary>
+        /// Special-block missions run from RAINBOW up: Game treats `RAINBOW <= type` as a single
+        /// block goal, whose spacing comes from a second TERM mission.
+        /// </summary>
+        RAINBOW,
         BLACK,
         FAIRY,
         CHAMELEON,
@@ -37,6 +43,11 @@ namespace SOLVITIX
         STONE,
 
         TERM,
+
+        /// <summary>
+        /// Last name MissionData.CovertType parses.
+        /// </summary>
+        STONE_CLEAR,
 
         MAX
     }

@@ -1,1 +1,1 @@
-namespace UnityEngine { } namespace UnityEngine.UI {} namespace UnityEngine.SceneManagement {} namespace UnityEngine.Networking {} namespace UnityEngine.Events {} namespace UnityEngine.EventSystems {} namespace Magic {} namespace MiniJSON {} namespace GoogleMobileAds.Api {}
+namespace UnityEngine.UI {} namespace UnityEngine.Networking {} namespace UnityEngine.Events {} namespace UnityEngine.EventSystems {}

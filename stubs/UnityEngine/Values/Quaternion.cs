@@ -51,7 +51,7 @@ namespace UnityEngine
 			float d = (float)(rad * 180.0 / Math.PI) % 360f;
 			if (d < 0f) d += 360f;
 			if (d >= 360f) d -= 360f;
-			return d;
+			return d == 0f ? 0f : d;   // no negative zero
 		}
 
 		public Quaternion normalized { get { float m = (float)Math.Sqrt(Dot(this, this)); return m < 1E-10f ? identity : new Quaternion(x / m, y / m, z / m, w / m); } }

@@ -35,7 +35,7 @@ namespace UnityEngine
 		public bool CompareTag(string tag) { return mTag == tag; }
 
 		public bool activeSelf { get { return mActiveSelf; } }
-		public bool activeInHierarchy { get { return !mTemplate && ActiveChain; } }
+		public bool activeInHierarchy { get { return !mTemplate && !mDestroyed && ActiveChain; } }
 		/// <summary>Active self and all parents active (for templates as well).</summary>
 		internal bool ActiveChain
 		{

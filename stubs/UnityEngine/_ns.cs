@@ -1,1 +1,0 @@
-namespace UnityEngine.UI {} namespace UnityEngine.Networking {} namespace UnityEngine.Events {} namespace UnityEngine.EventSystems {}

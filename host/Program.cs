@@ -9,7 +9,9 @@ namespace Host
 	/// <summary>
 	/// The start: loads scene 0 and runs frames, obeying one typed command per line
 	/// (wait N, click PATH, touch X Y, drag X1 Y1 X2 Y2, release, key NAME, screen, quit).
-	/// Options: --language NAME (the system language, English by default), --data DIR (persistentDataPath).
+	/// Options: --language NAME (the system language, English by default), --data DIR (persistentDataPath),
+	/// --server PORT (starts the game-server stand-in on 127.0.0.1:PORT and makes it the http_proxy of the game's requests),
+	/// --reward ID=GOLD (gold the server gives support id ID, repeatable).
 	/// </summary>
 	public static class Program
 	{
@@ -17,10 +19,25 @@ namespace Host
 		{
 			string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "marble");
 			SystemLanguage lang = SystemLanguage.English;
+			GameServer.BoostServer.Options server = new GameServer.BoostServer.Options();
+			int port = -1;
 			for (int i = 0; i + 1 < args.Length; i += 2)
 			{
 				if (args[i] == "--data") data = args[i + 1];
 				else if (args[i] == "--language") lang = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), args[i + 1], true);
+				else if (args[i] == "--server") port = int.Parse(args[i + 1]);
+				else if (args[i] == "--reward")
+				{
+					string[] r = args[i + 1].Split('=');
+					if (!server.Rewards.ContainsKey(r[0])) server.Rewards[r[0]] = new System.Collections.Generic.List<int>();
+					server.Rewards[r[0]].Add(int.Parse(r[1]));
+				}
+			}
+			if (port >= 0)
+			{
+				GameServer.BoostServer boost = new GameServer.BoostServer(server);
+				boost.Start(port);
+				Environment.SetEnvironmentVariable("http_proxy", boost.Url);
 			}
 			Directory.CreateDirectory(data);
 			Player.Reset(data);

@@ -61,10 +61,10 @@ namespace Host
 				yield return "text \"" + mesh.text.Replace("\n", "\\n") + "\"";
 			SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
 			if (sr != null && sr.enabled && sr.sprite != null)
-				yield return "sprite " + sr.sprite.name;
+				yield return "sprite " + (sr.sprite.name.Length > 0 ? sr.sprite.name : "(" + sr.sprite.texture.width + "x" + sr.sprite.texture.height + " image)");
 			UnityEngine.UI.Image img = go.GetComponent<UnityEngine.UI.Image>();
 			if (img != null && img.enabled && img.sprite != null)
-				yield return "image " + img.sprite.name;
+				yield return "image " + img.sprite.name + (img.color.a < 1f ? " (faded)" : "");
 			tk2dBaseSprite tk = go.GetComponent<tk2dBaseSprite>();
 			if (tk != null && tk.CurrentSprite != null)
 				yield return "sprite " + tk.CurrentSprite.name;

@@ -10,7 +10,7 @@ namespace Host
 	/// The start: loads scene 0 and runs frames, obeying one typed command per line
 	/// (wait N, click PATH, touch X Y, drag X1 Y1 X2 Y2, release, key NAME, screen, quit).
 	/// Options: --language NAME (the system language, English by default), --data DIR (persistentDataPath),
-	/// --server PORT (starts the game-server stand-in on 127.0.0.1:PORT and makes it the http_proxy of the game's requests),
+	/// --server PORT (the port of the game-server stand-in on 127.0.0.1, which is the http_proxy of the game's requests; 0, the default, is any free port),
 	/// --reward ID=GOLD (gold the server gives support id ID, repeatable).
 	/// </summary>
 	public static class Program
@@ -20,7 +20,7 @@ namespace Host
 			string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "marble");
 			SystemLanguage lang = SystemLanguage.English;
 			GameServer.BoostServer.Options server = new GameServer.BoostServer.Options();
-			int port = -1;
+			int port = 0;
 			for (int i = 0; i + 1 < args.Length; i += 2)
 			{
 				if (args[i] == "--data") data = args[i + 1];
@@ -33,12 +33,10 @@ namespace Host
 					server.Rewards[r[0]].Add(int.Parse(r[1]));
 				}
 			}
-			if (port >= 0)
-			{
-				GameServer.BoostServer boost = new GameServer.BoostServer(server);
-				boost.Start(port);
-				Environment.SetEnvironmentVariable("http_proxy", boost.Url);
-			}
+			// The game's requests go to the stand-in server, never to the address written in GameBoost.
+			GameServer.BoostServer boost = new GameServer.BoostServer(server);
+			boost.Start(port);
+			Environment.SetEnvironmentVariable("http_proxy", boost.Url);
 			Directory.CreateDirectory(data);
 			Player.Reset(data);
 			Player.SystemLanguage = lang;

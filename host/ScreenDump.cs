@@ -45,6 +45,12 @@ namespace Host
 				sb.AppendLine(path + ": number " + Digits(t));
 				return;
 			}
+			StageScrollItem cell = t.GetComponent<StageScrollItem>();
+			if (cell != null)
+			{
+				sb.AppendLine(path + ": " + Cell(cell));
+				return;
+			}
 			foreach (string item in Items(t.gameObject))
 				sb.AppendLine(path + ": " + item);
 			for (int i = 0; i < t.childCount; i++)
@@ -68,6 +74,38 @@ namespace Host
 			tk2dBaseSprite tk = go.GetComponent<tk2dBaseSprite>();
 			if (tk != null && tk.CurrentSprite != null)
 				yield return "sprite " + tk.CurrentSprite.name;
+			if (go.GetComponent<UnityEngine.UI.Button>() != null || go.GetComponent<SOLVITIX.Button>() != null)
+				yield return "button";
+		}
+
+		// A Menu stage cell in one line: its number; "dimmed" under the steady 0.6 shade of a locked stage,
+		// "pulsing" while the current stage's shade fades in and out (0..0.5); its earned stars; its mission icon;
+		// its centre in screen pixels (where to touch it; it moves as the list scrolls).
+		static string Cell(StageScrollItem c)
+		{
+			SpriteRenderer gamma = (SpriteRenderer)Field(c, "mGamma");
+			tk2dSlicedSprite mission = (tk2dSlicedSprite)Field(c, "mImgMission");
+			string s = "number " + Digits(((ImgNum)Field(c, "mImgNumStage")).transform);
+			if (gamma.gameObject.activeSelf)
+				s += gamma.color.a >= 0.6f ? " dimmed" : " pulsing";
+			int shown = 0, earned = 0;
+			foreach (tk2dSlicedSprite star in (tk2dSlicedSprite[])Field(c, "mStars"))
+				if (star.gameObject.activeSelf) { shown++; if (star.color == Color.white) earned++; }
+			if (shown > 0)
+				s += " stars " + earned + "/" + shown;
+			if (mission.gameObject.activeSelf && mission.CurrentSprite != null)
+				s += " mission " + mission.CurrentSprite.name;
+			if (Camera.main != null)
+			{
+				Vector3 p = Camera.main.WorldToScreenPoint(c.transform.position);
+				s += " at " + Mathf.RoundToInt(p.x) + "," + Mathf.RoundToInt(p.y);
+			}
+			return s;
+		}
+
+		static object Field(object o, string name)
+		{
+			return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 		}
 
 		// ImgNum draws digits with the sprites string00..string09, string10 '+', string11 'x', string12 ','.

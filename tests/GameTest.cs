@@ -19,11 +19,14 @@ namespace Tests
 		protected GameTest()
 		{
 			Directory.CreateDirectory(DataPath);
+			// No request leaves this machine: by default the game-server is a closed loopback port.
+			Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:9");
 			Player.Reset(DataPath);
 			Host.Scenes.Register();
 			// The save is read once per process; point it at this test's folder.
 			CFile.DATA_PATH = DataPath;
 			PlayerData.Load();
+			TextData.Load(PlayerData.LANGUAGE);
 		}
 
 		/// <summary>Starts the game at scene 0 as the host does.</summary>

@@ -207,8 +207,9 @@ namespace SOLVITIX {
 
 									if( itemKey.Equals("gold") )
 									{
-										REWARD_GOLD = int.Parse( indi[1].ToString() );
-										PlayerData.AddGold(REWARD_GOLD);
+										int gold = int.Parse( indi[1].ToString() );
+										REWARD_GOLD += gold;
+										PlayerData.AddGold(gold);
 										PlayerData.Save();
 									}
 								}

@@ -77,6 +77,7 @@ namespace SOLVITIX
                 if (_success)
                 {
                     RefreshLastSaveTime();
+                    RefreshLoginState();
                     ToastMsg.Instance.Show(TextData.GetText(60), 1f);
                 }
                 else

@@ -110,8 +110,8 @@ namespace SOLVITIX
             {
                 MissionData data    = _list[ i ];
 
-                // A score goal or a colour type at or above BLUE ends the loop, so later entries
-                // are not shown.
+                // A score goal or a special-block goal (RAINBOW and up, as Game.InitMission reads it)
+                // ends the loop, so later entries are not shown.
                 if ( data.type == eMISSION_TYPE.SCORE ) 
                 {
                     mGroups[ 1 ].SetActive( true );
@@ -128,7 +128,9 @@ namespace SOLVITIX
                     mTextScore.POS  = pos;
                     break;
                 }
-                else if ( data.type >= eMISSION_TYPE.BLUE )
+                // Mended: this read `>= eMISSION_TYPE.BLUE`, which also caught GREEN, PURPLE, MARBLE and
+                // MARBLE_MAGIC, so a MARBLE goal showed one blank icon and a second colour goal was dropped.
+                else if ( data.type >= eMISSION_TYPE.RAINBOW )
                 {
                     mGroups[ 0 ].SetActive( true );
                     

@@ -22,11 +22,12 @@ namespace Tests
 		void Play(int _stage, int _mode = 0)
 		{
 			Boot();
-			Assert.True(Player.RunUntil(() => Host.ScreenDump.Windows().Contains("ModeSelect"), 600));
+			Wait(() => Window("ModeSelect"), 600);
 			SOLVITIX.Math.RandSeed(5);
 			if (_stage == 1) Click("ButtonMode" + _mode);
 			else { PlayerData.GameMode = _mode; Menu.GoGame(_stage); }
-			Assert.True(Player.RunUntil(Ready, 3000));
+			Wait(Ready);
+			if (_mode == 1) Player.RunFrames(300);	// the opening run-in of turn mode ends
 			mBullet = Player.Find("BulletParent/Bullet").GetComponent<Bullet>();
 		}
 
@@ -37,10 +38,11 @@ namespace Tests
 			base.Dispose();
 		}
 
-		static bool Ready() { return G != null && Mgr != null && Mgr.IsReady && !G.CANNON.IsLock; }
+		static bool Ready() { return G != null && Mgr != null && Mgr.IsReady && !G.CANNON.IsLock && Shown("BulletParent/Bullet"); }
 		static void Click(string _path) { Assert.True(PlayerInput.Click(Player.Find(_path)), _path); Player.RunFrames(2); }
 		static bool Shown(string _name) { GameObject go = Player.Find(_name); return go != null && go.activeInHierarchy; }
-		static int Frames(System.Func<bool> _until, int _max = 3000) { int f = Time.frameCount; Assert.True(Player.RunUntil(_until, _max)); return Time.frameCount - f; }
+		static void Wait(System.Func<bool> _until, int _max = 3000) { Assert.True(Player.RunUntil(_until, _max)); }
+		static bool Window(string _name) { return Host.ScreenDump.Windows().Contains(_name); }
 
 		static List<Bubble> Chain()
 		{
@@ -66,7 +68,7 @@ namespace Tests
 			return ok.Count == 0 ? -1 : ok.OrderBy(i => c[i].SELF.position.y + c[i + 1].SELF.position.y).First();
 		}
 		// Once the chain has slowed from its opening rush to its stage speed.
-		static int Target() { Player.RunFrames(120); Frames(() => Lowest() >= 0, 600); return Lowest(); }
+		static int Target() { Player.RunFrames(120); Wait(() => Lowest() >= 0, 600); return Lowest(); }
 		static float MidX(int _i) { return (Mgr.GetLiveBubble(_i).SELF.position.x + Mgr.GetLiveBubble(_i + 1).SELF.position.x) * 0.5f; }
 
 		// Press on the launcher, slide to _x, release there; then wait for the shot, its matches and roll-backs to settle.
@@ -76,7 +78,7 @@ namespace Tests
 			PlayerInput.Move(360 + 100 * _x, 180);
 			PlayerInput.Release();
 			Player.RunFrames(15);
-			Frames(() => mBullet.transform.parent.name == "BulletParent" && !G.CANNON.IsLock && !Mgr.IsBackBubble(), 600);
+			Wait(() => mBullet.transform.parent.name == "BulletParent" && !G.CANNON.IsLock && !Mgr.IsBackBubble(), 600);
 			Player.RunFrames(30);
 		}
 		static void Swipe(float _y) { PlayerInput.Drag(360 + 100 * G.CANNON.X, 180, 360 + 100 * G.CANNON.X, _y); PlayerInput.Release(); Player.RunFrames(8); }
@@ -86,16 +88,16 @@ namespace Tests
 		public void StageStartsWithItsTrackBannerChainAndUnlockedCannon()
 		{
 			Boot();
-			Player.RunUntil(() => Host.ScreenDump.Windows().Contains("ModeSelect"), 600);
+			Wait(() => Window("ModeSelect"), 600);
 			Menu.GoGame(6);
-			Frames(() => Shown("StageMission/Panel"));
+			Wait(() => Shown("StageMission/Panel"));
 			// Stage 6 asks for 50 marbles of any colour: the banner shows the stage's three colours, the count on the last.
 			Transform banner = Player.Find("StageMission/Panel/Targets").transform;
 			Assert.Equal(new[] { "target_icon00", "target_icon01", "target_icon03" },
 				Enumerable.Range(0, 3).Select(i => banner.GetChild(i).Find("mTk2dImg").GetComponent<tk2dSprite>().CurrentSprite.name));
 			Assert.Equal("x50", banner.GetChild(2).Find("Count").GetComponent<TextMesh>().text);
 			Assert.True(G.CANNON.IsLock);
-			Frames(Ready);
+			Wait(Ready);
 			Assert.True(Mgr.MAX_WAYPOINT_CNT > 100);
 			Assert.True(Chain().Count >= Game.BALANCE_DATA.MARBLE_START_MAKE_COUNT);
 			Assert.Equal("50", HudCount());
@@ -134,6 +136,242 @@ namespace Tests
 			Assert.Equal((eCOLOR_TYPE)((int)d + 10), mBullet.COLOR);
 			Assert.Equal("43", HudCount());
 			Assert.True(Player.Find("mScoreGauge").GetComponent<tk2dClippedSprite>().ClipRect.width > 0);
+		}
+
+		[Theory]
+		[InlineData(R), InlineData(Y), InlineData(B), InlineData(Gr), InlineData(P)]
+		public void EachMagicMarbleWorksItsMagicOnAMatch(eCOLOR_TYPE _c)
+		{
+			Play(1, 1);
+			PaintAround(_c);
+			Paint(3, _c, _c);
+			Bubble head = Mgr.GetLiveBubble(0);
+			float len = head.MOVE_LEN;
+			int n = Chain().Count;
+			G.CANNON.AddMagicColor(_c + 10);
+			Shoot(MidX(3));
+			if (_c == B)
+				Assert.True(head.MOVE_LEN < len);	// the chain is pushed back
+			else if (_c == Gr)
+			{
+				// the head marbles are sorted into one block per colour
+				List<int> first = Chain().Take(n - 2).Select(b => (int)b.COLOR % 10).ToList();
+				Assert.Equal(first.Distinct().Count(), first.Where((c, k) => k == 0 || first[k - 1] != c).Count());
+			}
+			else
+				Assert.True(Game.SCORE > 30);	// more go than the three matched
+		}
+
+		void UseItem(int _button) { Swipe(40); Click("Items/ItemButton" + _button); }
+
+		[Fact]
+		public void ItemsFromTheSwipeDownMenuRemoveMarblesAndSpendOneOrSellOneForGold()
+		{
+			foreach (eITEM_TYPE t in new[] { eITEM_TYPE.LOCKON, eITEM_TYPE.BOMB, eITEM_TYPE.METEO }) PlayerData.AddItemCnt(t, 1);
+			Play(1);
+			Bubble target = Mgr.GetLiveBubble(Target());
+			PaintAround(R);
+			UseItem(1);
+			Vector3 p = target.SELF.position;
+			PlayerInput.Touch(360 + 100 * p.x, 640 + 100 * p.y);
+			PlayerInput.Release();
+			Player.RunFrames(60);
+			Assert.Equal(10, Game.SCORE);
+			UseItem(2);
+			PlayerInput.Touch(360, 180);
+			PlayerInput.Release();
+			Player.RunFrames(120);
+			Assert.True(Game.SCORE > 10);
+			int score = Game.SCORE;
+			UseItem(3);
+			Player.RunFrames(200);
+			Assert.True(Game.SCORE > score);
+			Assert.Equal(new[] { 0, 0, 0 }, new[] { eITEM_TYPE.LOCKON, eITEM_TYPE.BOMB, eITEM_TYPE.METEO }.Select(PlayerData.GetItemCnt));
+
+			// None left: the shop sells three lock-ons for 300 gold; with too little gold it opens the gold shop.
+			UseItem(1);
+			Assert.True(Window("PopupItemShop"));
+			Click("PopupItemShop/ButtonBuy");
+			Assert.Equal((700L, 3), (PlayerData.GOLD, PlayerData.GetItemCnt(eITEM_TYPE.LOCKON)));
+			Assert.False(Window("PopupItemShop"));
+			PlayerData.AddGold(-600);
+			Click("Items/ItemButton3");
+			Click("PopupItemShop/ButtonBuy");
+			Assert.True(Window("PopupShop"));
+			Assert.Equal((100L, 0), (PlayerData.GOLD, PlayerData.GetItemCnt(eITEM_TYPE.METEO)));
+		}
+
+		[Fact]
+		public void MetGoalsAddTheBonusesSaveTheClearAndOfferRetryAndNext()
+		{
+			Play(1);
+			PaintAround(R);
+			G.AddScore(500);
+			Wait(() => Window("PopupStageClear"));
+			// 1,350 for a clear inside a minute (1,500 x 0.9), then 10 for each free slot between the packed chain and the goal.
+			int slots = 0, w = 0;
+			for (float len = Chain().Count * Bubble.SIZE; len < Mgr.MAX_WAYPOINT_LENGTH; len += Bubble.SIZE)
+				if (Mgr.GetPosition(len, ref w).z <= 0) slots++;
+			Assert.Equal(500 + 1350 + 10 * slots, Game.SCORE);
+			Assert.Equal(Game.SCORE, PlayerData.GetStageScore(0, 1));
+			Assert.Equal(1050, PlayerData.GOLD);
+			Assert.All(Enumerable.Range(0, 3), k => Assert.Equal(Color.white, Player.Find("PopupStageClear/mImgStars" + k).GetComponent<UnityEngine.UI.Image>().color));
+
+			Click("PopupStageClear/ButtonRetry");
+			Wait(Ready);
+			Assert.Equal(0, Game.SCORE);
+			G.AddScore(500);
+			Wait(() => Window("PopupStageClear"));
+			Assert.Equal(1050, PlayerData.GOLD);	// the reward is for the first clear only
+			Click("PopupStageClear/ButtonNext");
+			Wait(Ready);
+			Assert.Equal(2, Game.STAGE);
+		}
+
+		[Fact]
+		public void ClearingStageFifteenAsksForARatingOnce()
+		{
+			Play(15);
+			for (int k = 0; k < 4; k++) G.AddRemoveMissionBubble(eCOLOR_TYPE.FAIRY);
+			Wait(() => Window("PopupReview"));
+			Assert.True(PlayerData.IsReview);
+			Click("PopupReview/ButtonClose");
+			Click("PopupStageClear/ButtonRetry");
+			Wait(Ready);
+			for (int k = 0; k < 4; k++) G.AddRemoveMissionBubble(eCOLOR_TYPE.FAIRY);
+			Wait(() => Window("PopupStageClear"));
+			Player.RunFrames(5);
+			Assert.False(Window("PopupReview"));
+			Click("PopupStageClear/ButtonMenu");
+			Wait(() => Window("Menu"));
+		}
+
+		[Fact]
+		public void AtTheGoalAContinueForGoldRollsTheChainBackAndDecliningOffersRetry()
+		{
+			Play(1);
+			Wait(() => Shown("PopupContinue/Canvas/Panel"), 12000);
+			Assert.Equal("100", Player.Find("TextNeedGold").GetComponent<UnityEngine.UI.Text>().text);
+			Bubble head = Mgr.GetLiveBubble(0);
+			float len = head.MOVE_LEN;
+			Player.RunFrames(60);
+			Click("ButtonContinue");
+			Player.RunFrames(120);
+			Assert.False(Game.IsGameOver);
+			Assert.Equal(900, PlayerData.GOLD);
+			Assert.True(head.MOVE_LEN < len - 2);
+
+			Wait(() => Game.IsGameOver, 12000);
+			Player.RunFrames(60);
+			Click("ButtonClose");
+			Wait(() => Shown("PopupGameOver/Canvas/Buttons"), 60);
+			Assert.Equal(Game.SCORE.ToString("#,#0"), Player.Find("PopupGameOver/Canvas/Result/TextScore").GetComponent<UnityEngine.UI.Text>().text);
+			Click("ButtonRetry");
+			Wait(Ready);
+			Assert.False(Game.IsGameOver);
+		}
+
+		[Fact]
+		public void PauseStopsPlayKeepsTheSoundSwitchesAndExitsToTheMenu()
+		{
+			Play(1);
+			Click("ButtonPause");
+			Assert.True(Window("PopupPause"));
+			Bubble head = Mgr.GetLiveBubble(0);
+			float len = head.MOVE_LEN;
+			Player.RunFrames(50);
+			Assert.Equal(len, head.MOVE_LEN);
+			Click("PopupPause/ButtonBGM");
+			Click("PopupPause/ButtonFX");
+			string save = File.ReadAllText(Path.Combine(DataPath, "savedata"));
+			Assert.Contains("\"bgm_on\":false", save);
+			Assert.Contains("\"fx_on\":false", save);
+			Click("PopupPause/ButtonResume");
+			Player.RunFrames(50);
+			Assert.True(head.MOVE_LEN > len);
+
+			PlayerInput.Key(KeyCode.Escape);
+			Player.RunFrames(3);
+			Assert.True(Window("PopupPause"));
+			Click("PopupPause/ButtonMenu");
+			Wait(() => Window("Menu"));
+		}
+
+		[Fact]
+		public void TheFirstTutorialWalksItsStepsAndHandsOverThePlay()
+		{
+			Play(2);
+			Wait(() => Game.TutorialStep == 1 && Shown("TutorialGroup"));
+			UnityEngine.UI.Text text = Player.Find("TutorialGroup/TextTutorial").GetComponent<UnityEngine.UI.Text>();
+			Assert.Equal(TextData.GetText(89), text.text);
+			Assert.Equal(0, BubbleMgr.TimeScale);
+			PlayerInput.Touch(360, 180);	// the launcher is held still: the marked pair sits above it
+			PlayerInput.Release();
+			Wait(() => Game.TutorialStep == 2 && Shown("TutorialGroup"), 300);
+			Assert.Equal(TextData.GetText(90), text.text);
+			Assert.Equal("27", HudCount());
+			Click("Gamma");
+			Assert.Equal(eTUTORIAL_TYPE.NONE, Game.TutorialType);
+			Assert.Equal(1, BubbleMgr.TimeScale);
+		}
+
+		[Fact]
+		public void InTurnModeTheChainMovesOnlyAfterEachShot()
+		{
+			Play(1, 1);
+			Bubble head = Mgr.GetLiveBubble(0);
+			float len = head.MOVE_LEN;
+			Player.RunFrames(100);
+			Assert.Equal(len, head.MOVE_LEN);
+			Shoot(3.3f);
+			Assert.True(head.MOVE_LEN > len + 0.4f);
+			len = head.MOVE_LEN;
+			Player.RunFrames(100);
+			Assert.Equal(len, head.MOVE_LEN);
+		}
+
+		[Theory]
+		[InlineData(0.2f, 3), InlineData(-0.2f, 4)]
+		public void AShotJoinsOnTheSideOfTheMarbleItStrikes(float _dx, int _at)
+		{
+			Play(1, 1);
+			eCOLOR_TYPE c = mBullet.COLOR;
+			PaintAround(c);
+			Bubble target = Mgr.GetLiveBubble(3);
+			Shoot(target.SELF.position.x + _dx);
+			Assert.Equal(c, Mgr.GetLiveBubble(_at).COLOR);
+			Assert.Equal(7 - _at, Chain().IndexOf(target));
+		}
+
+		[Fact]
+		public void ConsecutiveMatchesEarnTheComboBonusUntilAShotMatchesNothing()
+		{
+			Play(1, 1);
+			var scores = new List<int>();
+			for (int k = 0; k < 4; k++)
+			{
+				eCOLOR_TYPE c = mBullet.COLOR;
+				PaintAround(c);
+				if (k != 2) Paint(3, c, c);
+				Shoot(MidX(3));
+				scores.Add(Game.SCORE);
+			}
+			Assert.Equal(new[] { 30, 90, 90, 120 }, scores);
+		}
+
+		[Theory]
+		[InlineData(3, "RED", 15, true), InlineData(3, "RED", 14, false)]
+		[InlineData(6, "YELLOW", 50, true), InlineData(6, "RED_MAGIC", 50, false)]
+		[InlineData(18, "GREEN_MAGIC", 3, true), InlineData(18, "GREEN", 3, false)]
+		[InlineData(10, "RED", 20, false), InlineData(10, "RED,YELLOW", 20, true)]
+		[InlineData(8, "FAIRY", 3, true)]
+		public void RemovedMarblesCountTowardTheStageGoals(int _stage, string _colors, int _n, bool _clear)
+		{
+			Play(_stage);
+			foreach (string c in _colors.Split(','))
+				for (int k = 0; k < _n; k++) G.AddRemoveBubble((eCOLOR_TYPE)System.Enum.Parse(typeof(eCOLOR_TYPE), c));
+			Player.RunFrames(5);
+			Assert.Equal(_clear, Game.IsStageClear);
 		}
 	}
 }

@@ -3452,7 +3452,9 @@ namespace SOLVITIX
 				}
 				
 				yield return StartCoroutine(UpdateRemoveAnim(magic_bubbles));
-				Game.Instance.AddScore(Game.BALANCE_DATA.TIME_MAGIC_MARBLE_SCORE);
+				// Mended: the bonus was added once whatever the count, so every clear scored +200 even
+				// with no blue magic marble left; it is paid per marble, as the +200 shown over each.
+				Game.Instance.AddScore(Game.BALANCE_DATA.TIME_MAGIC_MARBLE_SCORE * magic_bubbles.Count);
 				Game.Instance.RefreshUI();
 				
 				magic_bubbles = null;

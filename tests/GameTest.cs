@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.Headless;
@@ -44,6 +45,9 @@ namespace Tests
 
 		public void Dispose()
 		{
+			// The game keeps effect pools and tables in statics that its objects free on destroy: end as quitting the app does.
+			foreach (GameObject root in new List<GameObject>(Player.Roots))
+				UnityEngine.Object.DestroyImmediate(root);
 			Player.Reset(DataPath);
 			try { Directory.Delete(DataPath, true); } catch (IOException) { }
 		}

@@ -12,7 +12,7 @@ namespace Tests
 	/// Issue 5: a stage played from the start, opened as the mode button or the menu opens it (Menu.GoGame -> WNDMgr -> Game),
 	/// shot with touches at the launcher (screen x = 360 + 100 * world x, y 180).
 	/// </summary>
-	public class GameplayTest : GameTest, System.IDisposable
+	public class GameplayTest : GameTest
 	{
 		const eCOLOR_TYPE R = eCOLOR_TYPE.RED, Y = eCOLOR_TYPE.YELLOW, B = eCOLOR_TYPE.BLUE, Gr = eCOLOR_TYPE.GREEN, P = eCOLOR_TYPE.PURPLE;
 		static Game G { get { return Game.Instance; } }
@@ -29,13 +29,6 @@ namespace Tests
 			Wait(Ready);
 			if (_mode == 1) Player.RunFrames(300);	// the opening run-in of turn mode ends
 			mBullet = Player.Find("BulletParent/Bullet").GetComponent<Bullet>();
-		}
-
-		// The game keeps effect pools and tables in statics that its objects free on destroy: end as quitting the app does.
-		public new void Dispose()
-		{
-			foreach (GameObject root in Player.Roots.ToList()) Object.DestroyImmediate(root);
-			base.Dispose();
 		}
 
 		static bool Ready() { return G != null && Mgr != null && Mgr.IsReady && !G.CANNON.IsLock && Shown("BulletParent/Bullet"); }

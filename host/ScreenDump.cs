@@ -9,7 +9,8 @@ using SOLVITIX;
 namespace Host
 {
 	/// <summary>
-	/// What a player would see: the window stack, then each active object's texts, numbers and sprite names.
+	/// What a player would see: the window stack, then each active object's texts, numbers and sprite names,
+	/// the marbles and the loaded shots.
 	/// </summary>
 	public static class ScreenDump
 	{
@@ -45,6 +46,16 @@ namespace Host
 				sb.AppendLine(path + ": number " + Digits(t));
 				return;
 			}
+			Bubble marble = t.GetComponent<Bubble>();
+			if (marble != null)
+			{
+				string kind = marble.TYPE == marble.COLOR ? marble.COLOR.ToString() : marble.TYPE + "/" + marble.COLOR;
+				sb.AppendLine(path + ": marble " + kind + At(t));
+				return;
+			}
+			Bullet shot = t.GetComponent<Bullet>();
+			if (shot != null)
+				sb.AppendLine(path + ": shot " + shot.COLOR + At(t));
 			StageScrollItem cell = t.GetComponent<StageScrollItem>();
 			if (cell != null)
 			{
@@ -95,12 +106,16 @@ namespace Host
 				s += " stars " + earned + "/" + shown;
 			if (mission.gameObject.activeSelf && mission.CurrentSprite != null)
 				s += " mission " + mission.CurrentSprite.name;
-			if (Camera.main != null)
-			{
-				Vector3 p = Camera.main.WorldToScreenPoint(c.transform.position);
-				s += " at " + Mathf.RoundToInt(p.x) + "," + Mathf.RoundToInt(p.y);
-			}
-			return s;
+			return s + At(c.transform);
+		}
+
+		// Where an object is on the screen, in pixels (where to touch it).
+		static string At(Transform t)
+		{
+			if (Camera.main == null)
+				return "";
+			Vector3 p = Camera.main.WorldToScreenPoint(t.position);
+			return " at " + Mathf.RoundToInt(p.x) + "," + Mathf.RoundToInt(p.y);
 		}
 
 		static object Field(object o, string name)

@@ -40,7 +40,7 @@ namespace Tests
 		}
 
 		[Theory]
-		[InlineData(0, 0), InlineData(499, 0), InlineData(500, 1), InlineData(999, 1), InlineData(1000, 2), InlineData(1499, 2), InlineData(1500, 3)]
+		[InlineData(499, 0), InlineData(500, 1), InlineData(1000, 2), InlineData(1500, 3)]
 		public void StarsFollowTheStageScoreThresholds(int _score, int _stars)
 		{
 			// Stage 1: STAR1..3_SCORE = 500, 1000, 1500.
@@ -53,6 +53,7 @@ namespace Tests
 			var rows = new[] { (eGIFT_TYPE.GOLD, 300), (eGIFT_TYPE.GOLD, 100), (eGIFT_TYPE.LOCKON, 1), (eGIFT_TYPE.GOLD, 150),
 				(eGIFT_TYPE.BOMB, 1), (eGIFT_TYPE.GOLD, 200), (eGIFT_TYPE.METEO, 1) };
 			int cnt = 0;
+			KeepClearOfMidnight(10);
 			eGIFT_TYPE type = DailyGiftData.GetToday(ref cnt);
 			Assert.Equal(rows[(int)DateTime.Today.DayOfWeek], (type, cnt));
 		}

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.Headless;
 using SOLVITIX;
@@ -27,6 +29,7 @@ namespace Tests
 			// The save is read once per process; point it at this test's folder.
 			CFile.DATA_PATH = DataPath;
 			PlayerData.Load();
+			PlayerData.IsReview = false;	// the one field Init leaves as it was: a new process starts with it false
 			TextData.Load(PlayerData.LANGUAGE);
 		}
 
@@ -36,6 +39,35 @@ namespace Tests
 			Player.SystemLanguage = _lang;
 			Player.LoadScene(0);
 			Player.RunFrames(1);
+		}
+
+		/// <summary>A returning player (mode chosen; today's gift taken unless _giftTaken is false) boots to the menu.</summary>
+		protected void BootToMenu(bool _giftTaken = true)
+		{
+			PlayerData.IsGameModeSelect = true;
+			if (_giftTaken)
+			{
+				KeepClearOfMidnight(30);	// the gift is taken today and the menu checks it today
+				PlayerData.LOGIN_TIME = DateTime.Now.Ticks;
+			}
+			Boot();
+			Assert.True(Player.RunUntil(() => Host.ScreenDump.Windows().FirstOrDefault() == "Menu", 600));
+			Player.RunFrames(60);
+		}
+
+		/// <summary>Presses the button at _path (Player.Find) and lets the press take effect.</summary>
+		protected static void Click(string _path)
+		{
+			Assert.True(PlayerInput.Click(Player.Find(_path)), "no button " + _path);
+			Player.RunFrames(5);
+		}
+
+		/// <summary>A test that reads the calendar day twice sleeps past a midnight due within _seconds, so both reads see one day.</summary>
+		protected static void KeepClearOfMidnight(int _seconds)
+		{
+			TimeSpan left = DateTime.Today.AddDays(1) - DateTime.Now;
+			if (left < TimeSpan.FromSeconds(_seconds))
+				Thread.Sleep(left + TimeSpan.FromSeconds(1));
 		}
 
 		protected string Screen()

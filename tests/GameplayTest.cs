@@ -32,7 +32,6 @@ namespace Tests
 		}
 
 		static bool Ready() { return G != null && Mgr != null && Mgr.IsReady && !G.CANNON.IsLock && Shown("BulletParent/Bullet"); }
-		static void Click(string _path) { Assert.True(PlayerInput.Click(Player.Find(_path)), _path); Player.RunFrames(2); }
 		static bool Shown(string _name) { GameObject go = Player.Find(_name); return go != null && go.activeInHierarchy; }
 		static void Wait(System.Func<bool> _until, int _max = 3000) { Assert.True(Player.RunUntil(_until, _max)); }
 		static bool Window(string _name) { return Host.ScreenDump.Windows().Contains(_name); }

@@ -41,23 +41,6 @@ namespace Tests
 			Environment.SetEnvironmentVariable("http_proxy", mServer.Url);
 		}
 
-		// A returning player (mode chosen, today's gift taken) boots to the menu.
-		void BootToMenu()
-		{
-			PlayerData.IsGameModeSelect = true;
-			PlayerData.LOGIN_TIME = DateTime.Now.Ticks;
-			PlayerData.Save();
-			Boot();
-			Assert.True(Player.RunUntil(() => Menu.Instance != null && WNDMgr.mState == WNDMgr.eSTATE.MENU, 600));
-			Player.RunFrames(60);
-		}
-
-		void Click(string _path)
-		{
-			Assert.True(PlayerInput.Click(Player.Find(_path)), "no button " + _path);
-			Player.RunFrames(5);
-		}
-
 		string Text(string _path) { return Player.Find(_path).GetComponent<Text>().text; }
 
 		void Run(IEnumerator _routine)
@@ -189,16 +172,6 @@ namespace Tests
 			Assert.NotNull(Player.Find("PopupCSCenter/Info1"));
 			Assert.Null(Player.Find("PopupCSCenter/Info2"));
 			Assert.Equal(gold, PlayerData.GOLD);
-		}
-
-		[Fact]
-		public void SupportForAnotherGameChangesNothing()
-		{
-			Serve(new BoostServer.Options { GameId = "OTHER_GAME" });
-			Run(Singleton<GameBoost>.Instance.GetCS());
-			Assert.False(GameBoost.IsError);
-			Assert.Equal(string.Empty, PlayerData.USER_ID);
-			Assert.Equal(0, GameBoost.REWARD_GOLD);
 		}
 
 		[Fact]

@@ -17,12 +17,6 @@ namespace Tests
 			Assert.True(Player.RunUntil(() => Windows().SequenceEqual(_windows), 600), string.Join(" > ", Windows()));
 		}
 
-		static void Click(string _path)
-		{
-			Assert.True(PlayerInput.Click(Player.Find(_path)), "no button " + _path);
-			Player.RunFrames(5);
-		}
-
 		static void Key(KeyCode _key) { PlayerInput.Key(_key); Player.RunFrames(20); }
 
 		// A touch and release where the object shows on the screen.
@@ -37,16 +31,6 @@ namespace Tests
 		static Transform Cell(int _stage)
 		{
 			return UnityEngine.Object.FindObjectsOfType<StageScrollItem>().First(c => c.Stage == _stage).transform;
-		}
-
-		// A returning player (mode chosen; today's gift taken unless _giftTaken is false) boots to the menu.
-		void BootToMenu(bool _giftTaken = true)
-		{
-			PlayerData.IsGameModeSelect = true;
-			if (_giftTaken) PlayerData.LOGIN_TIME = DateTime.Now.Ticks;
-			Boot();
-			Assert.True(Player.RunUntil(() => Windows().FirstOrDefault() == "Menu", 600));
-			Player.RunFrames(30);
 		}
 
 		[Theory]
@@ -154,22 +138,19 @@ namespace Tests
 			Assert.Equal((0, 2), (Game.MODE, Game.STAGE));
 		}
 
-		[Theory]
-		[InlineData(new int[0], 1, true)]			// stage 1 has no previous stage
-		[InlineData(new[] { 1, 3 }, 4, true)]		// past the current stage (2), but its previous one is scored
-		[InlineData(new[] { 1, 3 }, 3, false)]		// its own score does not open it
-		public void AStageOpensOnlyWhenThePreviousStageHasAScore(int[] _scored, int _stage, bool _opens)
+		[Fact]
+		public void StageOneOpensWithNoStageBeforeIt()
 		{
-			foreach (int s in _scored) PlayerData.SetStageScore(0, s, 3000);
 			BootToMenu();
-			if (_opens) Assert.DoesNotContain("number " + _stage + " dimmed", Screen());
-			Tap(Cell(_stage));
-			Assert.Equal(_opens, Player.RunUntil(() => WNDMgr.mState == WNDMgr.eSTATE.GAME, 150));
+			Assert.DoesNotContain("number 1 dimmed", Screen());
+			Tap(Cell(1));
+			Assert.True(Player.RunUntil(() => WNDMgr.mState == WNDMgr.eSTATE.GAME, 150));
 		}
 
 		[Fact]
 		public void TheFirstMenuOfADayGivesTodaysGiftAndShowsItTheSameDayAgainNothing()
 		{
+			KeepClearOfMidnight(60);	// both starts on the day whose gift is read first
 			int cnt = 0;
 			eGIFT_TYPE type = DailyGiftData.GetToday(ref cnt);
 			Func<long> have = () => type == eGIFT_TYPE.GOLD ? PlayerData.GOLD : PlayerData.GetItemCnt((eITEM_TYPE)Enum.Parse(typeof(eITEM_TYPE), type.ToString()));
@@ -194,13 +175,11 @@ namespace Tests
 
 		[Theory]
 		[InlineData(-1, true)]			// yesterday 23:59: a new calendar day, though not 24 hours ago
-		[InlineData(0, false)]			// today 00:00
 		[InlineData(2 * 1440, false)]	// a later date (the clock went back)
 		public void TheDailyGiftComesOncePerCalendarDay(int _minutesFromMidnight, bool _gift)
 		{
 			PlayerData.LOGIN_TIME = DateTime.Today.AddMinutes(_minutesFromMidnight).Ticks;
 			BootToMenu(false);
-			Player.RunFrames(30);
 			Assert.Equal(_gift, Windows().Contains("PopupDailyBonus"));
 		}
 

@@ -18,12 +18,6 @@ namespace SOLVITIX
 
 		public void Init(string _appID, string[] _zones)
 		{
-			// Removed first so a second Init does not double the handlers.
-			Ads.OnConfigurationCompleted -= OnConfigured;
-			Ads.OnRequestInterstitial -= OnLoaded;
-			Ads.OnRequestInterstitialFailedWithZone -= OnLoadFailed;
-			Ads.OnRewardGranted -= OnReward;
-			Ads.OnClosed -= OnClosed;
 			Ads.OnConfigurationCompleted += OnConfigured;
 			Ads.OnRequestInterstitial += OnLoaded;
 			Ads.OnRequestInterstitialFailedWithZone += OnLoadFailed;

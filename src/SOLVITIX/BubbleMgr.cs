@@ -219,7 +219,7 @@ namespace SOLVITIX
 		}
 		public float GetWarningForwardSpdScale()
 		{
-			if (Game.MODE == (int)eGAME_MODE.NORMAL)
+			if (Game.MODE.Equals(eMODE.NORMAL))
 			{
 				// Integer percent, truncated. The chain slows to half speed from 90% of capacity.
 				// mMaximumCnt must be set by InitBubbles first, or this divides by zero.
@@ -594,7 +594,7 @@ namespace SOLVITIX
 		
 		public static float GetForwardMoveBaseSpd()
 		{
-			if (Game.MODE == (int)eGAME_MODE.NORMAL)
+			if (Game.MODE.Equals(eMODE.NORMAL))
 			{
 				return Game.BALANCE_DATA.MARBLE_MOVE_SPD;
 			}
@@ -602,7 +602,7 @@ namespace SOLVITIX
 		}
 		public float GetForwardMoveSpd()
 		{
-			if (Game.MODE == (int)eGAME_MODE.NORMAL && IsReady)
+			if (Game.MODE.Equals(eMODE.NORMAL) && IsReady)
 			{
 				return Game.BALANCE_DATA.MARBLE_MOVE_SPD;
 			}
@@ -700,7 +700,7 @@ namespace SOLVITIX
 		/// </summary>
 		public void StartProcess(float _delay = 0f)
 		{
-			if (Game.MODE == (int)eGAME_MODE.NORMAL)
+			if (Game.MODE.Equals(eMODE.NORMAL))
 			{
 				// The null check keeps two update loops from running at once. StopProcess must
 				// clear the field before a restart.
@@ -2857,7 +2857,7 @@ namespace SOLVITIX
 		{
 			Game.Instance.CANNON.IsLock = false;
 			StartProcess();
-			if (Game.MODE == (int)eGAME_MODE.NORMAL)
+			if (Game.MODE.Equals(eMODE.NORMAL))
 			{
 				ForwardSpdScale = -1f;
 				Acceleration = 0;
@@ -3452,8 +3452,6 @@ namespace SOLVITIX
 				}
 				
 				yield return StartCoroutine(UpdateRemoveAnim(magic_bubbles));
-				// Mended: the bonus was added once whatever the count, so every clear scored +200 even
-				// with no blue magic marble left; it is paid per marble, as the +200 shown over each.
 				Game.Instance.AddScore(Game.BALANCE_DATA.TIME_MAGIC_MARBLE_SCORE * magic_bubbles.Count);
 				Game.Instance.RefreshUI();
 				
@@ -3703,7 +3701,7 @@ namespace SOLVITIX
 			{
 				yield return EndOfFrame;
 			}
-			if (Game.MODE == (int)eGAME_MODE.TURN)
+			if (Game.MODE == eMODE.TURN)
 			{
 				for (int i = 0; i < mBubbles.Count; i++)
 				{

@@ -8,39 +8,29 @@ using GooglePlayGames.BasicApi.SavedGame;
 namespace SOLVITIX
 {
 	/// <summary>
-	/// Google Play Games wrapper: sign-in, achievements, leaderboards and the cloud save. Every call
-	/// reports through its callback, with false when not signed in.
+	/// Google Play Games wrapper: sign-in, achievements, leaderboards and the cloud save. The callers
+	/// sign in first; the plugin answers false when not signed in.
 	/// </summary>
 	public static class CGPGS
 	{
-		static bool mIsActivated = false;
 		// Unlock states as last loaded or reported, so IsUnlockAchievement needs no round trip.
 		static Dictionary<string, bool> mAchievements = new Dictionary<string, bool>();
 
 		public static bool Authenticated
 		{
-			get { return mIsActivated && PlayGamesPlatform.Instance.IsAuthenticated(); }
+			get { return PlayGamesPlatform.Instance.IsAuthenticated(); }
 		}
 
 		#region Account
 		public static void Login(Action<bool> _callback)
 		{
-			if (!mIsActivated)
-			{
-				PlayGamesPlatform.Activate();
-				mIsActivated = true;
-			}
-
-			PlayGamesPlatform.Instance.Authenticate((_success) =>
-			{
-				if (_callback != null) _callback(_success);
-			});
+			PlayGamesPlatform.Activate();
+			PlayGamesPlatform.Instance.Authenticate(_callback);
 		}
 
 		public static void Logout()
 		{
-			if (Authenticated)
-				PlayGamesPlatform.Instance.SignOut();
+			PlayGamesPlatform.Instance.SignOut();
 			// Achievement states belong to the signed-in player.
 			mAchievements.Clear();
 		}
@@ -48,76 +38,49 @@ namespace SOLVITIX
 
 		#region Achievement
 		/// <summary>
-		/// Replaces the cached unlock states with the service's; the callback runs even when not
-		/// signed in.
+		/// Replaces the cached unlock states with the service's.
 		/// </summary>
 		public static void LoadAchievement(Action _callback)
 		{
-			if (!Authenticated)
-			{
-				if (_callback != null) _callback();
-				return;
-			}
-
 			PlayGamesPlatform.Instance.LoadAchievements((_achievements) =>
 			{
 				mAchievements.Clear();
-				if (_achievements != null)
-				{
-					foreach (Achievement a in _achievements)
-						mAchievements[a.Id] = a.IsUnlocked;
-				}
-				if (_callback != null) _callback();
+				foreach (Achievement a in _achievements)
+					mAchievements[a.Id] = a.IsUnlocked;
+				_callback();
 			});
 		}
 
 		public static bool IsUnlockAchievement(string _id)
 		{
 			bool unlocked;
-			return mAchievements.TryGetValue(_id ?? string.Empty, out unlocked) && unlocked;
+			return mAchievements.TryGetValue(_id, out unlocked) && unlocked;
 		}
 
 		public static void UnlockAchievement(string _id, Action<bool> _callback)
 		{
-			if (!Authenticated)
-			{
-				if (_callback != null) _callback(false);
-				return;
-			}
-
 			PlayGamesPlatform.Instance.ReportProgress(_id, 100.0, (_success) =>
 			{
 				if (_success) mAchievements[_id] = true;
-				if (_callback != null) _callback(_success);
+				_callback(_success);
 			});
 		}
 
 		public static void ShowAchievements()
 		{
-			if (Authenticated)
-				PlayGamesPlatform.Instance.ShowAchievementsUI();
+			PlayGamesPlatform.Instance.ShowAchievementsUI();
 		}
 		#endregion
 
 		#region Leaderboard
 		public static void ReportLeaderboard(string _id, long _score, Action<bool> _callback)
 		{
-			if (!Authenticated)
-			{
-				if (_callback != null) _callback(false);
-				return;
-			}
-
-			PlayGamesPlatform.Instance.ReportScore(_score, _id, (_success) =>
-			{
-				if (_callback != null) _callback(_success);
-			});
+			PlayGamesPlatform.Instance.ReportScore(_score, _id, _callback);
 		}
 
 		public static void ShowLeaderboardUI()
 		{
-			if (Authenticated)
-				PlayGamesPlatform.Instance.ShowLeaderboardUI();
+			PlayGamesPlatform.Instance.ShowLeaderboardUI();
 		}
 		#endregion
 
@@ -131,7 +94,7 @@ namespace SOLVITIX
 			{
 				if (_meta == null)
 				{
-					if (_callback != null) _callback(false);
+					_callback(false);
 					return;
 				}
 
@@ -140,7 +103,7 @@ namespace SOLVITIX
 					.Build();
 				PlayGamesPlatform.Instance.SavedGame.CommitUpdate(_meta, update, PlayerData.GetBytes(), (_status, _saved) =>
 				{
-					if (_callback != null) _callback(_status == SavedGameRequestStatus.Success);
+					_callback(_status == SavedGameRequestStatus.Success);
 				});
 			});
 		}
@@ -155,28 +118,22 @@ namespace SOLVITIX
 			{
 				if (_meta == null)
 				{
-					if (_callback != null) _callback(false);
+					_callback(false);
 					return;
 				}
 
 				PlayGamesPlatform.Instance.SavedGame.ReadBinaryData(_meta, (_status, _data) =>
 				{
-					bool success = _status == SavedGameRequestStatus.Success && _data != null && _data.Length > 0;
+					bool success = _status == SavedGameRequestStatus.Success && _data.Length > 0;
 					if (success) PlayerData.SetBytes(_data);
-					if (_callback != null) _callback(success);
+					_callback(success);
 				});
 			});
 		}
 
-		// Hands over the opened metadata, or null when not signed in or the open failed.
+		// Hands over the opened metadata, or null when the open failed.
 		static void OpenSavedGame(string _name, Action<ISavedGameMetadata> _onOpen)
 		{
-			if (!Authenticated)
-			{
-				_onOpen(null);
-				return;
-			}
-
 			PlayGamesPlatform.Instance.SavedGame.OpenWithAutomaticConflictResolution(_name, DataSource.ReadCacheOrNetwork,
 				ConflictResolutionStrategy.UseLongestPlaytime, (_status, _meta) =>
 			{

@@ -5,8 +5,7 @@ namespace SOLVITIX
 	using GoogleMobileAds.Api;
 
 	/// <summary>
-	/// AdMob banners (a bottom banner and a centred medium rectangle) and one interstitial. Banner and
-	/// interstitial calls made before Init find no ad and do nothing.
+	/// AdMob banners (a bottom banner and a centred medium rectangle) and one interstitial.
 	/// </summary>
 	public class GoogleAdsMgr : Singleton<GoogleAdsMgr>
 	{
@@ -22,7 +21,6 @@ namespace SOLVITIX
 		// Whether the banner should show once its ad arrives; Hide before the load keeps it hidden.
 		private bool[] mIsShowBanners = new bool[2];
 		private InterstitialAd mInterstitial = null;
-		private Action<bool> mOnInterstitialLoaded = null;
 		private Action mOnInterstitialFinish = null;
 
 		public void Init(string _appID, string _bannerUnitID, string _rectUnitID, string _interstitialUnitID)
@@ -46,7 +44,6 @@ namespace SOLVITIX
 				else mBanners[idx].Hide();
 				return;
 			}
-			if (string.IsNullOrEmpty(mBannerUnitIDs[idx])) return;
 
 			BannerView banner = (_type == eTYPE.Banner)
 				? new BannerView(mBannerUnitIDs[idx], AdSize.Banner, AdPosition.Bottom)
@@ -54,14 +51,12 @@ namespace SOLVITIX
 			mBanners[idx] = banner;
 			banner.OnAdLoaded += (_sender, _args) =>
 			{
-				if (mBanners[idx] != banner) return;
 				if (mIsShowBanners[idx]) banner.Show();
 				else banner.Hide();
 			};
 			banner.OnAdFailedToLoad += (_sender, _args) =>
 			{
 				// A failed banner is dropped so the next request tries again.
-				if (mBanners[idx] != banner) return;
 				banner.Destroy();
 				mBanners[idx] = null;
 			};
@@ -85,31 +80,12 @@ namespace SOLVITIX
 
 		public void RequestInterstitial(Action<bool> _onLoaded)
 		{
-			if (string.IsNullOrEmpty(mInterstitialUnitID))
-			{
-				if (_onLoaded != null) _onLoaded(false);
-				return;
-			}
-
 			DestroyInterstitial();
-			mOnInterstitialLoaded = _onLoaded;
-			InterstitialAd ad = new InterstitialAd(mInterstitialUnitID);
-			mInterstitial = ad;
-			ad.OnAdLoaded += (_sender, _args) => OnInterstitialLoaded(ad, true);
-			ad.OnAdFailedToLoad += (_sender, _args) => OnInterstitialLoaded(ad, false);
-			ad.OnAdClosed += (_sender, _args) =>
-			{
-				if (mOnInterstitialFinish != null) mOnInterstitialFinish();
-				mOnInterstitialFinish = null;
-			};
-			ad.LoadAd(new AdRequest.Builder().Build());
-		}
-		private void OnInterstitialLoaded(InterstitialAd _ad, bool _success)
-		{
-			// A result for an ad that was since replaced or destroyed is ignored.
-			if (mInterstitial != _ad) return;
-			if (mOnInterstitialLoaded != null) mOnInterstitialLoaded(_success);
-			mOnInterstitialLoaded = null;
+			mInterstitial = new InterstitialAd(mInterstitialUnitID);
+			mInterstitial.OnAdLoaded += (_sender, _args) => _onLoaded(true);
+			mInterstitial.OnAdFailedToLoad += (_sender, _args) => _onLoaded(false);
+			mInterstitial.OnAdClosed += (_sender, _args) => mOnInterstitialFinish();
+			mInterstitial.LoadAd(new AdRequest.Builder().Build());
 		}
 
 		/// <summary>
@@ -123,8 +99,7 @@ namespace SOLVITIX
 				mInterstitial.Show();
 				return true;
 			}
-			if (_onFinish != null) _onFinish();
-			mOnInterstitialFinish = null;
+			_onFinish();
 			return false;
 		}
 
@@ -132,7 +107,6 @@ namespace SOLVITIX
 		{
 			if (mInterstitial != null) mInterstitial.Destroy();
 			mInterstitial = null;
-			mOnInterstitialLoaded = null;
 		}
 	}
 }

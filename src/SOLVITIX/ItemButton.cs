@@ -28,16 +28,14 @@ namespace SOLVITIX
 			mType = _type;
 			mOnClick = _onClick;
 
-			if (mImgIcon != null)
-				mImgIcon.sprite = ItemData.GetIcon(_type);
+			mImgIcon.sprite = ItemData.GetIcon(_type);
 
 			SetCnt(_cnt);
 		}
 
 		public void SetCnt(int _cnt)
 		{
-			if (mImgNumCnt != null)
-				mImgNumCnt.Set(_cnt);
+			mImgNumCnt.Set(_cnt);
 		}
 
 		/// <summary>

@@ -33,13 +33,7 @@ namespace SOLVITIX
 
 		public void SetWayPoints(List<List<Vector3>> _pts)
 		{
-			mWayPoints = new List<List<Vector3>>();
-			if (_pts != null)
-			{
-				for (int i = 0; i < _pts.Count; i++)
-					mWayPoints.Add(new List<Vector3>(_pts[i]));
-			}
-			Draw(mDrawType);
+			mWayPoints = _pts;
 		}
 
 		/// <summary>
@@ -104,8 +98,7 @@ namespace SOLVITIX
 		/// </summary>
 		public void SetLineLayer()
 		{
-			if (transform.parent != null)
-				gameObject.layer = transform.parent.gameObject.layer;
+			gameObject.layer = transform.parent.gameObject.layer;
 		}
 
 		/// <summary>

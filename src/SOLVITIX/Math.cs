@@ -20,8 +20,6 @@ namespace SOLVITIX
 		/// </summary>
 		public static int GetRand(int _min, int _max)
 		{
-			if (_max <= _min)
-				return _min;
 			return mRand.Next(_min, _max + 1);
 		}
 
@@ -56,11 +54,7 @@ namespace SOLVITIX
 		/// </summary>
 		public static Vector2 GetLookAt(Vector2 _from, Vector2 _to)
 		{
-			Vector2 dir = _to - _from;
-			float len = System.MathF.Sqrt(dir.x * dir.x + dir.y * dir.y);
-			if (len <= 0f)
-				return Vector2.zero;
-			return new Vector2(dir.x / len, dir.y / len);
+			return (_to - _from).normalized;
 		}
 
 		/// <summary>
@@ -121,7 +115,7 @@ namespace SOLVITIX
 			float b = 2f * (fx * dx + fy * dy);
 			float c = fx * fx + fy * fy - _r * _r;
 			float disc = b * b - 4f * a * c;
-			if (a <= 0f || disc < 0f)
+			if (disc < 0f)
 				return 0;
 
 			float sq = System.MathF.Sqrt(disc);

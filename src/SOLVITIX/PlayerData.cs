@@ -422,7 +422,7 @@ namespace SOLVITIX
 
         public static void SetStageScore(int _mode, int _stage, int _score)
         {
-            if (_mode == (int)eGAME_MODE.NORMAL)
+            if (_mode == (int)eMODE_TYPE.NORMAL)
             {
                 if (mData.scores == null)
                     mData.scores = new int[StageData.MAX_CNT];
@@ -444,7 +444,7 @@ namespace SOLVITIX
 
         public static int GetStageScore(int _mode, int _stage)
         {
-            if (_mode == (int)eGAME_MODE.NORMAL)
+            if (_mode == (int)eMODE_TYPE.NORMAL)
             {
                 if (mData.scores == null)
                     mData.scores = new int[StageData.MAX_CNT];
@@ -473,8 +473,8 @@ namespace SOLVITIX
             var max_cnt = StageData.MAX_CNT;
             for (var i = 0; i < max_cnt; ++i)
             {
-                star += StageData.GetStar((int)eGAME_MODE.NORMAL, i + 1, PlayerData.GetStageScore((int)eGAME_MODE.NORMAL, i + 1));
-                star += StageData.GetStar((int)eGAME_MODE.TURN, i + 1, PlayerData.GetStageScore((int)eGAME_MODE.TURN, i + 1));
+                star += StageData.GetStar((int)eMODE_TYPE.NORMAL, i + 1, PlayerData.GetStageScore((int)eMODE_TYPE.NORMAL, i + 1));
+                star += StageData.GetStar((int)eMODE_TYPE.TURN, i + 1, PlayerData.GetStageScore((int)eMODE_TYPE.TURN, i + 1));
             }
             return star;
         }
@@ -485,7 +485,7 @@ namespace SOLVITIX
         /// </summary>
         public static int GetCurrStage(int _mode)
         {
-            if (_mode == (int)eGAME_MODE.NORMAL)
+            if (_mode == (int)eMODE_TYPE.NORMAL)
             {
                 for (int i = 0; i < mData.scores.Length; ++i)
                 {

@@ -45,8 +45,6 @@ namespace SOLVITIX
 		{
 			IsEnableAnimating = _isAnim;
 			mOnClose = _onClose;
-			mIsHide = false;
-			IsActive = true;
 
 			if (IsEnableAnimating)
 				StartCoroutine(PlayScale(ANIM_SCALE, 1f, null));
@@ -72,7 +70,7 @@ namespace SOLVITIX
 				return;
 			mIsHide = true;
 
-			if (_isAnim && IsEnableAnimating && gameObject.activeInHierarchy)
+			if (_isAnim && IsEnableAnimating)
 				StartCoroutine(PlayScale(1f, ANIM_SCALE, Close));
 			else
 				Close();
@@ -82,10 +80,8 @@ namespace SOLVITIX
 		{
 			WNDMgr.Instance.PopWND();
 
-			System.Action onClose = mOnClose;
-			mOnClose = null;
-			if (onClose != null)
-				onClose();
+			if (mOnClose != null)
+				mOnClose();
 
 			Destroy(gameObject);
 		}

@@ -18,18 +18,17 @@ namespace SOLVITIX
 		}
 
 		/// <summary>
-		/// Null when there is no such resource; a miss is not cached.
+		/// Null when there is no such resource.
 		/// </summary>
 		public static Object Load(string _path, System.Type _type)
 		{
 			string key = _type.Name + ":" + _path;
 			Object obj;
-			if (mObjs.TryGetValue(key, out obj) && obj != null)
-				return obj;
-
-			obj = Resources.Load(_path, _type);
-			if (obj != null)
+			if (!mObjs.TryGetValue(key, out obj))
+			{
+				obj = Resources.Load(_path, _type);
 				mObjs[key] = obj;
+			}
 			return obj;
 		}
 
@@ -50,24 +49,17 @@ namespace SOLVITIX
 			{
 				sprites = new Dictionary<string, Sprite>();
 				Sprite[] all = Resources.LoadAll<Sprite>(_atlasPath);
-				if (all != null)
-				{
-					for (int i = 0; i < all.Length; i++)
-					{
-						if (all[i] != null && !sprites.ContainsKey(all[i].name))
-							sprites.Add(all[i].name, all[i]);
-					}
-				}
+				for (int i = 0; i < all.Length; i++)
+					sprites[all[i].name] = all[i];
 				mAtlases.Add(_atlasPath, sprites);
 			}
 
 			Sprite spr;
-			if (sprites.TryGetValue(_name, out spr) && spr != null)
-				return spr;
-
-			spr = Resources.Load<Sprite>(_atlasPath + "/" + _name);
-			if (spr != null)
+			if (!sprites.TryGetValue(_name, out spr))
+			{
+				spr = Resources.Load<Sprite>(_atlasPath + "/" + _name);
 				sprites[_name] = spr;
+			}
 			return spr;
 		}
 

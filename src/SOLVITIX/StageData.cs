@@ -74,7 +74,7 @@ namespace SOLVITIX
         public static StageData Get(int _mode, int _stage)
         {
             var lists = mLists;
-            if (_mode == (int)eGAME_MODE.TURN)
+            if (_mode == (int)eMODE_TYPE.TURN)
                 lists = mListTurns;
             // Out-of-range stages clamp to the first or last row; an empty table makes the lookup
             // throw.

@@ -128,8 +128,6 @@ namespace SOLVITIX
                     mTextScore.POS  = pos;
                     break;
                 }
-                // Mended: this read `>= eMISSION_TYPE.BLUE`, which also caught GREEN, PURPLE, MARBLE and
-                // MARBLE_MAGIC, so a MARBLE goal showed one blank icon and a second colour goal was dropped.
                 else if ( data.type >= eMISSION_TYPE.RAINBOW )
                 {
                     mGroups[ 0 ].SetActive( true );

@@ -17,12 +17,6 @@ namespace SOLVITIX
 		public static T MakeObj<T>(Transform _parent, string _resPath) where T : Component
 		{
 			GameObject prefab = ResMgr.Load(_resPath);
-			if (prefab == null)
-			{
-				Debug.LogError("Util.MakeObj: no prefab " + _resPath);
-				return null;
-			}
-
 			GameObject go = Object.Instantiate<GameObject>(prefab, _parent);
 			go.name = prefab.name;
 
@@ -44,17 +38,9 @@ namespace SOLVITIX
 		/// </summary>
 		public static Sprite LoadSprite(string _filePath, SpriteAlignment _pivot)
 		{
-			try
-			{
-				if (!File.Exists(_filePath))
-					return null;
-				return LoadSprite(File.ReadAllBytes(_filePath), _pivot);
-			}
-			catch (System.Exception e)
-			{
-				Debug.Log("Util.LoadSprite: " + e.Message);
+			if (!File.Exists(_filePath))
 				return null;
-			}
+			return LoadSprite(File.ReadAllBytes(_filePath), _pivot);
 		}
 
 		public static Sprite LoadSprite(byte[] _png)
@@ -62,11 +48,8 @@ namespace SOLVITIX
 			return LoadSprite(_png, SpriteAlignment.Center);
 		}
 
-		public static Sprite LoadSprite(byte[] _png, SpriteAlignment _pivot)
+		static Sprite LoadSprite(byte[] _png, SpriteAlignment _pivot)
 		{
-			if (_png == null || _png.Length <= 0)
-				return null;
-
 			Texture2D tex = new Texture2D(2, 2);
 			if (!tex.LoadImage(_png))
 				return null;
@@ -100,20 +83,13 @@ namespace SOLVITIX
 			{
 				yield return www;
 
-				if (!string.IsNullOrEmpty(www.error) || www.bytes == null || www.bytes.Length <= 0)
+				if (!string.IsNullOrEmpty(www.error))
 				{
 					Debug.Log("Util.DownloadTexture failed: " + _url + " " + www.error);
 					yield break;
 				}
 
-				try
-				{
-					File.WriteAllBytes(Application.persistentDataPath + "/" + _fileName, www.bytes);
-				}
-				catch (System.Exception e)
-				{
-					Debug.Log("Util.DownloadTexture: " + e.Message);
-				}
+				File.WriteAllBytes(Application.persistentDataPath + "/" + _fileName, www.bytes);
 			}
 		}
 
@@ -126,54 +102,30 @@ namespace SOLVITIX
 		}
 
 		/// <summary>
-		/// Base64 to UTF-8 text; input that is not base64 gives an empty string.
+		/// Base64 to UTF-8 text.
 		/// </summary>
 		public static string Base64Decoding(string _src)
 		{
-			try
-			{
-				return BytesToStr(System.Convert.FromBase64String(_src == null ? string.Empty : _src.Trim()));
-			}
-			catch (System.FormatException)
-			{
-				return string.Empty;
-			}
+			return BytesToStr(System.Convert.FromBase64String(_src));
 		}
 
 		public static byte[] StrToBytes(string _src)
 		{
-			return Encoding.UTF8.GetBytes(_src == null ? string.Empty : _src);
+			return Encoding.UTF8.GetBytes(_src);
 		}
 
-		/// <summary>
-		/// Null or empty gives an empty string.
-		/// </summary>
 		public static string BytesToStr(byte[] _src)
 		{
-			if (_src == null || _src.Length <= 0)
-				return string.Empty;
 			return Encoding.UTF8.GetString(_src);
 		}
 
 		/// <summary>
 		/// Text of the TextAsset at a Resources path. Resources paths carry no extension, so the
-		/// file's extension is dropped: "Data/stage_data.csv" loads "Data/stage_data". A missing
-		/// asset gives an empty string.
+		/// file's extension is dropped: "Data/stage_data.csv" loads "Data/stage_data".
 		/// </summary>
 		public static string LoadTextAsset(string _path)
 		{
-			string path = _path;
-			int dot = path.LastIndexOf('.');
-			if (dot > path.LastIndexOf('/'))
-				path = path.Substring(0, dot);
-
-			TextAsset asset = Resources.Load<TextAsset>(path);
-			if (asset == null)
-			{
-				Debug.Log("Util.LoadTextAsset: no text " + path);
-				return string.Empty;
-			}
-			return asset.text;
+			return Resources.Load<TextAsset>(Path.ChangeExtension(_path, null)).text;
 		}
 
 		/// <summary>
@@ -193,8 +145,7 @@ namespace SOLVITIX
 		/// </summary>
 		public static Color GetColor(int _rgba)
 		{
-			uint v = (uint)_rgba;
-			return new Color(((v >> 24) & 0xFF) / 255f, ((v >> 16) & 0xFF) / 255f, ((v >> 8) & 0xFF) / 255f, (v & 0xFF) / 255f);
+			return new Color32((byte)(_rgba >> 24), (byte)(_rgba >> 16), (byte)(_rgba >> 8), (byte)_rgba);
 		}
 	}
 }

@@ -18,10 +18,6 @@ namespace SOLVITIX
 
 		public void Init(string _appID, string[] _placements)
 		{
-			// Removed first so a second Init does not double the handlers.
-			Vungle.onInitializeEvent -= OnInitialized;
-			Vungle.adPlayableEvent -= OnAdPlayable;
-			Vungle.onAdFinishedEvent -= OnAdFinished;
 			Vungle.onInitializeEvent += OnInitialized;
 			Vungle.adPlayableEvent += OnAdPlayable;
 			Vungle.onAdFinishedEvent += OnAdFinished;
@@ -33,7 +29,7 @@ namespace SOLVITIX
 			mInterstitialPlacement = _placement;
 			if (Vungle.isAdvertAvailable(_placement))
 			{
-				if (_onLoaded != null) _onLoaded(true);
+				_onLoaded(true);
 				return;
 			}
 			mOnInterstitialLoaded = _onLoaded;
@@ -48,8 +44,7 @@ namespace SOLVITIX
 				Vungle.playAd(mInterstitialPlacement);
 				return true;
 			}
-			if (_onFinish != null) _onFinish();
-			mOnInterstitialFinish = null;
+			_onFinish();
 			return false;
 		}
 
@@ -65,7 +60,7 @@ namespace SOLVITIX
 				Vungle.playAd(_placement);
 				return true;
 			}
-			if (_onFinish != null) _onFinish(false);
+			_onFinish(false);
 			Vungle.loadAd(_placement);
 			return false;
 		}

@@ -6,9 +6,8 @@ namespace SOLVITIX
 	public enum eBUBBLE_DIR
 	{
 		/// <summary>
-		/// Matches Bubble.DIR: forward along the track is +1, backward -1, stopped 0.
+		/// Matches Bubble.DIR: forward along the track is +1, stopped 0.
 		/// </summary>
-		LEFT = -1,
 		NONE = 0,
 		RIGHT = 1,
 	}

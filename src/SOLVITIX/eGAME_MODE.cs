@@ -6,9 +6,8 @@ namespace SOLVITIX
 	public enum eGAME_MODE
 	{
 		/// <summary>
-		/// Game.MODE holds these as an int, the same values as Game.MODE_NORMAL and MODE_TURN.
+		/// Game.MODE holds it as an int, the same value as Game.MODE_NORMAL.
 		/// </summary>
-		NORMAL = 0,
-		TURN = 1,
+		NORMAL = Game.MODE_NORMAL,
 	}
 }

@@ -12,7 +12,6 @@ namespace AdColony
 
 	public class Zone
 	{
-		public string Identifier;
 		public bool Enabled;
 	}
 
@@ -31,7 +30,7 @@ namespace AdColony
 			Debug.Log("[AdColony] Configure " + _appId);
 			var zones = new List<Zone>();
 			foreach (string id in _zoneIds ?? new string[0])
-				zones.Add(new Zone { Identifier = id, Enabled = true });
+				zones.Add(new Zone { Enabled = true });
 			if (OnConfigurationCompleted != null) OnConfigurationCompleted(zones);
 		}
 

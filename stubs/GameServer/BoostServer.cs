@@ -4,7 +4,8 @@
 //   config   .../?cfg=<game id>_<config id>  JSON: result 200 with this server's settings and banners, else 999;
 //   banners  /banner<i>.png                  the banner images, PNGs made at start;
 //   support  .../cs.php?q=<Base64 JSON {gid,csid}>  Base64 JSON: 999 another game; 100 and a new csid for an empty
-//            csid (the ids handed out are kept); 200 with [["gold",n],...] once for an id given rewards at start; else 404.
+//            csid (numbered on from the last handed out); 200 with [["gold",n],...] once for an id given rewards at start;
+//            else 404.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -34,7 +35,6 @@ namespace GameServer
 
 		readonly Options mOptions;
 		readonly object mLock = new object();
-		readonly HashSet<string> mIds = new HashSet<string>();
 		readonly List<byte[]> mBannerPngs = new List<byte[]>();
 		TcpListener mListener;
 		int mNextId = 1001;
@@ -204,9 +204,7 @@ namespace GameServer
 				}
 				if (string.IsNullOrEmpty(csid))
 				{
-					string id;
-					do id = "CS" + mNextId++; while (mIds.Contains(id));
-					mIds.Add(id);
+					string id = "CS" + mNextId++;
 					Console.WriteLine("[GameServer] support: new id " + id + ", 100");
 					return JsonSerializer.Serialize(new Dictionary<string, object> { { "result", 100 }, { "csid", id } });
 				}

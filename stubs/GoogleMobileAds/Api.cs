@@ -25,7 +25,6 @@ namespace GoogleMobileAds.Api
 
 	public class AdFailedToLoadEventArgs : EventArgs
 	{
-		public string Message { get; set; }
 	}
 
 	public class CustomNativeEventArgs : EventArgs
@@ -34,22 +33,12 @@ namespace GoogleMobileAds.Api
 
 	public class AdSize
 	{
-		public static readonly AdSize Banner = new AdSize(320, 50);
-		public static readonly AdSize MediumRectangle = new AdSize(300, 250);
-
-		public AdSize(int _width, int _height)
-		{
-			Width = _width;
-			Height = _height;
-		}
-
-		public int Width { get; private set; }
-		public int Height { get; private set; }
+		public static readonly AdSize Banner = new AdSize();
+		public static readonly AdSize MediumRectangle = new AdSize();
 	}
 
 	public enum AdPosition
 	{
-		Top,
 		Bottom,
 		Center,
 	}
@@ -59,7 +48,7 @@ namespace GoogleMobileAds.Api
 		internal static void Report(object _ad, EventHandler<AdFailedToLoadEventArgs> _handler)
 		{
 			Debug.Log("[Mobile Ads] " + _ad.GetType().Name + " failed to load: No fill");
-			if (_handler != null) _handler(_ad, new AdFailedToLoadEventArgs { Message = "No fill" });
+			if (_handler != null) _handler(_ad, new AdFailedToLoadEventArgs());
 		}
 	}
 

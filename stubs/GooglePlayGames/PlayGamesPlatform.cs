@@ -127,7 +127,6 @@ namespace GooglePlayGames.BasicApi
 	public enum DataSource
 	{
 		ReadCacheOrNetwork,
-		ReadNetworkOnly,
 	}
 }
 
@@ -143,33 +142,27 @@ namespace GooglePlayGames.BasicApi.SavedGame
 	public enum ConflictResolutionStrategy
 	{
 		UseLongestPlaytime,
-		UseOriginal,
 	}
 
 	public interface ISavedGameMetadata
 	{
 		bool IsOpen { get; }
 		string Filename { get; }
-		string Description { get; }
 	}
 
 	public struct SavedGameMetadataUpdate
 	{
-		internal string mDescription;
-
+		// The description shows only in Play Games' own saved-game UI, which is not here.
 		public class Builder
 		{
-			string mDescription;
-
 			public Builder WithUpdatedDescription(string _description)
 			{
-				mDescription = _description;
 				return this;
 			}
 
 			public SavedGameMetadataUpdate Build()
 			{
-				return new SavedGameMetadataUpdate { mDescription = mDescription };
+				return new SavedGameMetadataUpdate();
 			}
 		}
 	}
@@ -185,14 +178,12 @@ namespace GooglePlayGames.BasicApi.SavedGame
 	{
 		public bool IsOpen { get; set; }
 		public string Filename { get; set; }
-		public string Description { get; set; }
 	}
 
 	// Opening a missing file makes an empty one, as the service does; a commit closes the metadata.
 	class SavedGameClient : ISavedGameClient
 	{
 		readonly PlayGamesPlatform mPlatform;
-		readonly Dictionary<string, string> mDescriptions = new Dictionary<string, string>();
 
 		internal SavedGameClient(PlayGamesPlatform _platform)
 		{
@@ -205,9 +196,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 			if (string.IsNullOrEmpty(_filename)) { _callback(SavedGameRequestStatus.BadInputError, null); return; }
 			if (!PlayGamesPlatform.sSaves.ContainsKey(_filename))
 				PlayGamesPlatform.sSaves[_filename] = new byte[0];
-			string description;
-			mDescriptions.TryGetValue(_filename, out description);
-			_callback(SavedGameRequestStatus.Success, new SavedGameMetadata { IsOpen = true, Filename = _filename, Description = description });
+			_callback(SavedGameRequestStatus.Success, new SavedGameMetadata { IsOpen = true, Filename = _filename });
 		}
 
 		public void ReadBinaryData(ISavedGameMetadata _metadata, Action<SavedGameRequestStatus, byte[]> _callback)
@@ -222,11 +211,9 @@ namespace GooglePlayGames.BasicApi.SavedGame
 			if (!mPlatform.IsAuthenticated()) { _callback(SavedGameRequestStatus.AuthenticationError, null); return; }
 			if (_metadata == null || !_metadata.IsOpen || _data == null) { _callback(SavedGameRequestStatus.BadInputError, null); return; }
 			PlayGamesPlatform.sSaves[_metadata.Filename] = (byte[])_data.Clone();
-			if (_update.mDescription != null)
-				mDescriptions[_metadata.Filename] = _update.mDescription;
 			((SavedGameMetadata)_metadata).IsOpen = false;
 			Debug.Log(string.Format("[Play Games] Saved game '{0}' committed ({1} bytes)", _metadata.Filename, _data.Length));
-			_callback(SavedGameRequestStatus.Success, new SavedGameMetadata { IsOpen = false, Filename = _metadata.Filename, Description = mDescriptions.ContainsKey(_metadata.Filename) ? mDescriptions[_metadata.Filename] : null });
+			_callback(SavedGameRequestStatus.Success, new SavedGameMetadata { IsOpen = false, Filename = _metadata.Filename });
 		}
 	}
 }

@@ -7,7 +7,6 @@ using UnityEngine;
 public class AdFinishedEventArgs : EventArgs
 {
 	public bool IsCompletedView { get; set; }
-	public bool WasCallToActionClicked { get; set; }
 }
 
 public static class Vungle

@@ -1,12 +1,12 @@
 // Stand-in for 2D Toolkit's sprite collection data (tk2dSpriteCollectionData, tk2dSpriteDefinition,
 // tk2dSpriteColliderDefinition). There are no atlases: a collection makes a blank definition for any
-// name on first use (1x1 unit bounds, i.e. 100x100 pixels at 100 ppu, no custom colliders).
+// name on first use (no custom colliders).
 using System.Collections.Generic;
 using UnityEngine;
 
 public class tk2dSpriteColliderDefinition
 {
-	public enum Type { Box, Circle }
+	public enum Type { Box }
 
 	public Type type;
 	public Vector3 origin;
@@ -17,23 +17,16 @@ public class tk2dSpriteColliderDefinition
 public class tk2dSpriteDefinition
 {
 	public string name;
-	public Vector3[] boundsData = { Vector3.zero, Vector3.one };
 	public tk2dSpriteColliderDefinition[] customColliders = new tk2dSpriteColliderDefinition[0];
 }
 
 public class tk2dSpriteCollectionData
 {
 	// The one collection every sprite uses, as there is no atlas to tell collections apart.
-	internal static readonly tk2dSpriteCollectionData Shared = new tk2dSpriteCollectionData("tk2d");
+	internal static readonly tk2dSpriteCollectionData Shared = new tk2dSpriteCollectionData();
 
-	public string spriteCollectionName;
 	readonly List<tk2dSpriteDefinition> mDefinitions = new List<tk2dSpriteDefinition>();
 	readonly Dictionary<string, int> mIds = new Dictionary<string, int>();
-
-	public tk2dSpriteCollectionData(string _name)
-	{
-		spriteCollectionName = _name;
-	}
 
 	// -1 for a null name, as no sprite can have one; any other name gets a definition.
 	public int GetSpriteIdByName(string _name)

@@ -11,84 +11,39 @@ namespace UnityEngine
 		protected int mWidth, mHeight;
 		public virtual int width { get { return mWidth; } set { mWidth = value; } }
 		public virtual int height { get { return mHeight; } set { mHeight = value; } }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
-		public int anisoLevel { get; set; } = 1;
-		public Vector2 texelSize => new Vector2(mWidth > 0 ? 1f / mWidth : 0f, mHeight > 0 ? 1f / mHeight : 0f);
 	}
 
 	public class Texture2D : Texture
 	{
 		Color[] mPixels;      // null = all blank (clear)
-		byte[] mImageBytes;   // the encoded image last given to LoadImage
 
 		/// <summary>A blank 64x64 texture (the placeholder for missing art).</summary>
 		internal Texture2D() : this(64, 64) { }
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
 		{
-			mWidth = width; mHeight = height; format = textureFormat;
+			mWidth = width; mHeight = height;
 		}
 
-		public TextureFormat format { get; private set; }
 		public override int width { get { return mWidth; } set { throw new NotSupportedException("Texture2D.width is read-only"); } }
 		public override int height { get { return mHeight; } set { throw new NotSupportedException("Texture2D.height is read-only"); } }
 
-		/// <summary>Reads a PNG's size from its IHDR and keeps the bytes; pixels are not decoded (they read blank).</summary>
+		/// <summary>Reads a PNG's size from its IHDR; pixels are not decoded (they read blank).</summary>
 		public bool LoadImage(byte[] data) => LoadImage(data, false);
 		public bool LoadImage(byte[] data, bool markNonReadable)
 		{
 			int w, h;
 			if (!PngCodec.ReadSize(data, out w, out h)) return false;
-			mWidth = w; mHeight = h; mPixels = null; mImageBytes = (byte[])data.Clone();
-			format = TextureFormat.RGBA32;
+			mWidth = w; mHeight = h; mPixels = null;
 			return true;
 		}
-		public bool LoadRawTextureData(byte[] data) => data != null;
-
-		public void Resize(int width, int height) { Reinitialize(width, height); }
-		public bool Reinitialize(int width, int height) { mWidth = width; mHeight = height; mPixels = null; mImageBytes = null; return true; }
 
 		Color[] Pixels => mPixels ?? (mPixels = new Color[Math.Max(0, mWidth * mHeight)]);
 
-		public Color GetPixel(int x, int y)
-		{
-			if (mPixels == null || mWidth <= 0 || mHeight <= 0) return Color.clear;
-			x = Mathf.Clamp(x, 0, mWidth - 1); y = Mathf.Clamp(y, 0, mHeight - 1);
-			return mPixels[y * mWidth + x];
-		}
 		public void SetPixel(int x, int y, Color c)
 		{
 			if (x < 0 || y < 0 || x >= mWidth || y >= mHeight) return;
 			Pixels[y * mWidth + x] = c;
-		}
-		public Color[] GetPixels() => (Color[])Pixels.Clone();
-		public Color[] GetPixels(int x, int y, int bw, int bh)
-		{
-			Color[] r = new Color[bw * bh];
-			for (int j = 0; j < bh; j++) for (int i = 0; i < bw; i++) r[j * bw + i] = GetPixel(x + i, y + j);
-			return r;
-		}
-		public void SetPixels(Color[] colors)
-		{
-			if (colors == null || colors.Length != mWidth * mHeight) throw new ArgumentException("Array size must be at least width*height");
-			mPixels = (Color[])colors.Clone();
-		}
-		public void SetPixels(int x, int y, int bw, int bh, Color[] colors)
-		{
-			for (int j = 0; j < bh; j++) for (int i = 0; i < bw; i++) SetPixel(x + i, y + j, colors[j * bw + i]);
-		}
-		public Color32[] GetPixels32()
-		{
-			Color[] p = Pixels; Color32[] r = new Color32[p.Length];
-			for (int i = 0; i < p.Length; i++) r[i] = p[i];
-			return r;
-		}
-		public void SetPixels32(Color32[] colors)
-		{
-			Color[] p = new Color[colors.Length];
-			for (int i = 0; i < p.Length; i++) p[i] = colors[i];
-			SetPixels(p);
 		}
 
 		/// <summary>Copies from RenderTexture.active; nothing is rendered here, so the area reads blank (clear).</summary>
@@ -100,8 +55,6 @@ namespace UnityEngine
 			for (int j = 0; j < h; j++) for (int i = 0; i < w; i++) SetPixel(destX + i, destY + j, Color.clear);
 		}
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
 		/// <summary>A valid RGBA PNG of this texture's size and pixels.</summary>
 		public byte[] EncodeToPNG()
@@ -191,18 +144,10 @@ namespace UnityEngine
 
 	public class RenderTexture : Texture
 	{
-		bool mCreated;
 		public static RenderTexture active { get; set; }
-		public RenderTexture(int width, int height, int depth) { mWidth = width; mHeight = height; this.depth = depth; }
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { this.format = format; }
-		public int depth { get; set; }
-		public RenderTextureFormat format { get; set; }
-		public bool Create() { mCreated = true; return true; }
-		public bool IsCreated() => mCreated;
-		public void Release() { mCreated = false; }
-		public void DiscardContents() { }
+		public RenderTexture(int width, int height, int depth) { mWidth = width; mHeight = height; }
+		public void Release() { }
 	}
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7 }
 
 	public sealed class Sprite : Object
 	{
@@ -214,14 +159,7 @@ namespace UnityEngine
 		/// <summary>A blank 64x64-pixel sprite at 100 pixels per unit (the placeholder for missing art).</summary>
 		internal Sprite() { mRect = new Rect(0f, 0f, 64f, 64f); mPivot = new Vector2(32f, 32f); mPixelsPerUnit = 100f; }
 
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-			=> Create(texture, rect, pivot, pixelsPerUnit, 0u, SpriteMeshType.Tight, Vector4.zero);
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude)
-			=> Create(texture, rect, pivot, pixelsPerUnit, extrude, SpriteMeshType.Tight, Vector4.zero);
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType)
-			=> Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, Vector4.zero);
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
 		{
 			if (texture == null) return null;
 			if (rect.xMin < 0 || rect.yMin < 0 || rect.xMax > texture.width || rect.yMax > texture.height)
@@ -229,7 +167,6 @@ namespace UnityEngine
 			Sprite s = new Sprite();
 			s.mTexture = texture; s.mRect = rect; s.mPixelsPerUnit = pixelsPerUnit > 0 ? pixelsPerUnit : 100f;
 			s.mPivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
-			s.border = border;
 			return s;
 		}
 
@@ -239,12 +176,6 @@ namespace UnityEngine
 				return mTexture;
 			}
 		}
-		public Rect rect => mRect;
-		public Rect textureRect => mRect;
-		public Vector2 textureRectOffset => Vector2.zero;
-		public Vector2 pivot => mPivot;
-		public float pixelsPerUnit => mPixelsPerUnit;
-		public Vector4 border { get; private set; }
 		/// <summary>Local bounds in units: the rect around the pivot.</summary>
 		public Bounds bounds {
 			get {
@@ -259,9 +190,5 @@ namespace UnityEngine
 	public static class GL
 	{
 		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
-		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth) { }
-		public static void PushMatrix() { }
-		public static void PopMatrix() { }
-		public static void Flush() { }
 	}
 }

@@ -5,21 +5,17 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+	public enum RuntimePlatform { WindowsEditor = 7, Android = 11 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 	public enum SystemLanguage
 	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
-		Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
-		Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
-		Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
+		Chinese, English, French, German, Indonesian, Italian, Japanese, Korean, Portuguese, Russian, Spanish, Thai, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
 	}
 
 	public static class Time
 	{
 		public static float time { get { return (float)Engine.sTime; } }
 		public static float deltaTime { get { return (float)Engine.FrameTime * Engine.sTimeScale; } }
-		public static float unscaledTime { get { return (float)Engine.sRealTime; } }
 		public static float unscaledDeltaTime { get { return (float)Engine.FrameTime; } }
 		public static float realtimeSinceStartup { get { return (float)Engine.sRealTime; } }
 		public static int frameCount { get { return Engine.sFrame; } }
@@ -39,7 +35,6 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; } = -1;
 		public static SystemLanguage systemLanguage { get { return sLanguage; } }
 		public static NetworkReachability internetReachability { get { return sReachability; } }
-		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
 		/// <summary>The folder the host (or a test) gave UnityEngine.Headless.Player.Reset; a temporary folder until then.</summary>
 		public static string persistentDataPath
 		{
@@ -62,14 +57,9 @@ namespace UnityEngine
 	{
 		static void Write(string prefix, object message) { Console.Out.WriteLine(prefix + (message == null ? "Null" : message.ToString())); }
 		public static void Log(object message) { Write("", message); }
-		public static void Log(object message, Object context) { Write("", message); }
-		public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
 		public static void LogWarning(object message) { Write("Warning: ", message); }
-		public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
 		public static void LogError(object message) { Write("Error: ", message); }
-		public static void LogError(object message, Object context) { Write("Error: ", message); }
 		public static void LogException(Exception exception) { Write("Exception: ", exception); }
-		public static void LogException(Exception exception, Object context) { Write("Exception: ", exception); }
 	}
 
 	public static class Screen

@@ -114,7 +114,7 @@ namespace UnityEngine
 			public Object Map(Object o) { return o != null && map.TryGetValue(o, out Object m) ? m : o; }
 		}
 
-		internal static Object Instantiate(Object original, Transform parent, bool worldSpace, Vector3? pos, Quaternion? rot)
+		internal static Object Instantiate(Object original, Transform parent)
 		{
 			if (!Object.IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
@@ -136,8 +136,7 @@ namespace UnityEngine
 					if (kv.Key is Component c && !(c is Transform)) CopyFields(c, kv.Value, ctx);
 				Transform st = src.mTransform, ct = clone.mTransform;
 				if (parent != null) ct.SetParent(parent, false);
-				if (pos.HasValue) { ct.position = pos.Value; ct.rotation = rot.Value; }
-				else if (parent == null || worldSpace) { ct.position = st.position; ct.rotation = st.rotation; }
+				else { ct.position = st.position; ct.rotation = st.rotation; }
 				clone.name = src.name + "(Clone)";
 				return ctx.map[original];
 			}

@@ -1,5 +1,5 @@
 // Stand-in for Unity's coroutines and yield instructions (Unity engine): Coroutine, YieldInstruction, WaitForSeconds,
-// WaitForSecondsRealtime, WaitForEndOfFrame, WaitUntil, WaitWhile, CustomYieldInstruction and AsyncOperation.
+// WaitForSecondsRealtime, WaitForEndOfFrame, WaitUntil, CustomYieldInstruction and AsyncOperation.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,8 +12,6 @@ namespace UnityEngine
 	{
 		internal enum Wait { Frame, Seconds, EndOfFrame, Async, Coroutine }
 		internal MonoBehaviour mOwner;
-		internal IEnumerator mRoot;
-		internal string mMethodName;
 		internal readonly Stack<IEnumerator> mStack = new Stack<IEnumerator>();
 		internal bool mDone;
 		internal Wait mWait;
@@ -66,19 +64,11 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return !mPredicate(); } }
 	}
 
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> mPredicate;
-		public WaitWhile(Func<bool> predicate) { mPredicate = predicate; }
-		public override bool keepWaiting { get { return mPredicate(); } }
-	}
-
 	/// <summary>A coroutine yielding it waits until isDone.</summary>
 	public class AsyncOperation : YieldInstruction
 	{
 		internal AsyncOperation() { }
 		public virtual bool isDone { get { return true; } }
-		public virtual float progress { get { return isDone ? 1f : 0f; } }
 	}
 
 	internal static partial class Engine
@@ -86,7 +76,7 @@ namespace UnityEngine
 		static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
 		static int sEndOfFramePass;
 
-		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
 		{
 			if (routine == null) { Debug.LogError("StartCoroutine: routine is null"); return null; }
 			if (mb.mDestroyed || !mb.mGameObject.activeInHierarchy)
@@ -94,7 +84,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
 				return null;
 			}
-			var c = new Coroutine { mOwner = mb, mRoot = routine, mMethodName = methodName };
+			var c = new Coroutine { mOwner = mb };
 			c.mStack.Push(routine);
 			sCoroutines.Add(c);
 			Step(c);

@@ -34,7 +34,6 @@ namespace UnityEngine
 		}
 		internal static void AddRoot(GameObject go) { if (!go.mTemplate && !sRoots.Contains(go)) sRoots.Add(go); }
 		internal static void RemoveRoot(GameObject go) { sRoots.Remove(go); }
-		internal static int RootIndex(GameObject go) { return sRoots.IndexOf(go); }
 		internal static void SetRootIndex(GameObject go, int index)
 		{
 			if (!sRoots.Remove(go)) return;
@@ -151,8 +150,7 @@ namespace UnityEngine
 			if (type == typeof(Transform)) return go.mTransform;
 			if (type == typeof(RectTransform)) return EnsureRectTransform(go);
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (req != null && go.GetComponent(req) == null && !req.IsAbstract) AddComponent(go, req);
+				if (rc.m_Type0 != null && go.GetComponent(rc.m_Type0) == null && !rc.m_Type0.IsAbstract) AddComponent(go, rc.m_Type0);
 			Component c;
 			try { c = (Component)Activator.CreateInstance(type, true); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
@@ -217,7 +215,7 @@ namespace UnityEngine
 			MethodInfo m = FindMethod(mb.GetType(), name, anyArgs ? -1 : (arg != null ? 1 : 0));
 			if (m == null) return false;
 			object r = Invoke(mb, m, arg);
-			if (r is System.Collections.IEnumerator e && !mb.mDestroyed) StartCoroutine(mb, e, null);
+			if (r is System.Collections.IEnumerator e && !mb.mDestroyed) StartCoroutine(mb, e);
 			return true;
 		}
 
@@ -351,10 +349,6 @@ namespace UnityEngine
 		{
 			foreach (InvokeEntry e in sInvokes) if (ReferenceEquals(e.mb, mb) && (name == null || e.name == name)) e.dead = true;
 		}
-		internal static bool IsInvoking(MonoBehaviour mb, string name)
-		{
-			return sInvokes.Exists(e => !e.dead && ReferenceEquals(e.mb, mb) && (name == null || e.name == name));
-		}
 		static void RunInvokes()
 		{
 			foreach (InvokeEntry e in sInvokes.ToArray())
@@ -372,7 +366,6 @@ namespace UnityEngine
 		// ---- scenes -----------------------------------------------------------------------------
 		static readonly Dictionary<int, Action> sScenes = new Dictionary<int, Action>();
 		static int sPendingScene = -1;
-		internal static int sActiveScene = -1;
 
 		internal static void RegisterScene(int index, Action build) { sScenes[index] = build; }
 		internal static void RequestScene(int index) { sPendingScene = index; }
@@ -388,7 +381,6 @@ namespace UnityEngine
 			}
 			foreach (GameObject r in Roots) if (!r.mDontDestroy) DestroyNow(r);
 			RunDestroys();
-			sActiveScene = index;
 			Suspend();
 			try { build(); }
 			catch (Exception e) { Debug.LogException(e); }
@@ -435,7 +427,7 @@ namespace UnityEngine
 			foreach (GameObject r in sRoots) foreach (GameObject g in GameObject.Walk(r, true)) g.mDestroyed = true;
 			sRoots.Clear(); sComponents.Clear(); sBehaviours.Clear(); sSuspended.Clear(); sSuspend = 0;
 			sDestroyQueue.Clear(); sInvokes.Clear(); sCoroutines.Clear();
-			sPendingScene = -1; sActiveScene = -1;
+			sPendingScene = -1;
 			sTime = sRealTime = 0; sFrame = 0; sTimeScale = 1f;
 		}
 	}

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.GameObject (Unity engine): active state, layer/tag, components and SendMessage.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -16,7 +15,6 @@ namespace UnityEngine
 		internal bool mDestroyPending;
 		string mTag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, null) { }
 		public GameObject(string name, params Type[] components)
 		{
@@ -27,12 +25,10 @@ namespace UnityEngine
 			if (components != null) foreach (Type t in components) AddComponent(t);
 		}
 
-		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return mTransform; } }
 		public int layer { get; set; }
 		public bool isStatic { get; set; }
 		public string tag { get { return mTag; } set { mTag = value ?? "Untagged"; } }
-		public bool CompareTag(string tag) { return mTag == tag; }
 
 		public bool activeSelf { get { return mActiveSelf; } }
 		public bool activeInHierarchy { get { return !mTemplate && !mDestroyed && ActiveChain; } }
@@ -64,15 +60,8 @@ namespace UnityEngine
 			foreach (Component c in mComponents) if (!c.mDestroyed && type.IsInstanceOfType(c)) return c;
 			return null;
 		}
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in mComponents)
-				if (!c.mDestroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-			return null;
-		}
 		public T[] GetComponents<T>() { var l = new List<T>(); Collect(this, l); return l.ToArray(); }
 
-		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			foreach (GameObject go in Walk(this, includeInactive))
@@ -85,15 +74,6 @@ namespace UnityEngine
 			var list = new List<T>();
 			foreach (GameObject go in Walk(this, includeInactive)) Collect(go, list);
 			return list.ToArray();
-		}
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = mTransform; t != null; t = t.mParent)
-			{
-				if (!t.gameObject.ActiveChain && !ReferenceEquals(t.gameObject, this)) continue;
-				foreach (Component c in t.gameObject.mComponents) if (!c.mDestroyed && c is T r) return r;
-			}
-			return default(T);
 		}
 
 		static void Collect<T>(GameObject go, List<T> list)
@@ -120,8 +100,6 @@ namespace UnityEngine
 		}
 
 		// ---- messages ---------------------------------------------------------------------------
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		/// <summary>Calls the method (private or public) on every enabled MonoBehaviour of this active object; exceptions are logged.</summary>
 		public void SendMessage(string methodName, object value, SendMessageOptions options)

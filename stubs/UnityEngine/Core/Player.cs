@@ -1,5 +1,5 @@
 // The headless player (no Unity counterpart): what the Unity player does around the scripts, driven by the host and
-// the tests. Scenes are registered as code that builds their objects; each Frame() is one 1/50 s frame.
+// the tests. Scenes are registered as code that builds their objects; each frame (RunFrames) is 1/50 s.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,10 +31,7 @@ namespace UnityEngine.Headless
 		public static void RegisterScene(int index, Action build) { Engine.RegisterScene(index, build); }
 		/// <summary>Loads a scene now (destroying the roots not kept by DontDestroyOnLoad).</summary>
 		public static void LoadScene(int index) { Engine.LoadSceneNow(index); }
-		public static int ActiveScene { get { return Engine.sActiveScene; } }
 
-		/// <summary>One frame: input, Start, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, destroys, scene load, time + 0.02 s.</summary>
-		public static void Frame() { Engine.Frame(); }
 		public static void RunFrames(int n) { for (int i = 0; i < n; i++) Engine.Frame(); }
 		/// <summary>Runs frames until the condition holds (checked before each frame); false if it still fails after maxFrames.</summary>
 		public static bool RunUntil(Func<bool> condition, int maxFrames)
@@ -51,8 +48,6 @@ namespace UnityEngine.Headless
 		public static NetworkReachability InternetReachability { get { return Application.sReachability; } set { Application.sReachability = value; } }
 		public static int ScreenWidth { get { return Screen.sWidth; } set { Screen.sWidth = value; } }
 		public static int ScreenHeight { get { return Screen.sHeight; } set { Screen.sHeight = value; } }
-		/// <summary>The Resources folder (default: "Resources" next to the program).</summary>
-		public static string ResourcesRoot { get { return Resources.Root; } set { Resources.Root = value; } }
 
 		/// <summary>The active GameObject at a "Root/Child/Grandchild" path, else the first active one (depth first, scene
 		/// order) with that name whose parents match the leading parts; null if none.</summary>

@@ -12,13 +12,11 @@ namespace UnityEngine
 		internal const string PrefabExt = ".prefab.json";
 		static readonly string[] sTextExts = { ".txt", ".json", ".csv", ".xml", ".bytes", ".html", ".htm", ".yaml", ".fnt", ".md" };
 		static readonly Dictionary<string, Object> sCache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
-		static string sRoot;
 
-		/// <summary>The Resources folder (default: next to the program); setting it clears the cache.</summary>
+		/// <summary>The Resources folder, next to the program.</summary>
 		internal static string Root
 		{
-			get { return sRoot ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }
-			set { sRoot = value; sCache.Clear(); }
+			get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
 		}
 		internal static void ClearCache() { sCache.Clear(); }
 		internal static void Forget(Object asset)
@@ -50,7 +48,6 @@ namespace UnityEngine
 			return Cached(path + "|" + type.FullName, () => Placeholder(type, Path.GetFileName(path)));
 		}
 
-		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
 		public static T[] LoadAll<T>(string path) where T : Object { return Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o); }
 		/// <summary>Every asset of the type in the folder (and its subfolders), or the single asset the path names.</summary>
 		public static Object[] LoadAll(string path, Type systemTypeInstance)

@@ -70,7 +70,6 @@ namespace UnityEngine
 		}
 
 		List<Transform> Siblings { get { return mParent != null ? mParent.mChildren : null; } }
-		public int GetSiblingIndex() { return mParent != null ? mParent.mChildren.IndexOf(this) : Engine.RootIndex(gameObject); }
 		public void SetSiblingIndex(int index)
 		{
 			List<Transform> s = Siblings;
@@ -97,7 +96,6 @@ namespace UnityEngine
 			get { return mParent == null ? mLocalRotation : mParent.rotation * mLocalRotation; }
 			set { mLocalRotation = mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		/// <summary>World scale as the product of the local scales (rotation skew left out).</summary>
 		public Vector3 lossyScale { get { return mParent == null ? mLocalScale : Vector3.Scale(mParent.lossyScale, mLocalScale); } }
 
@@ -113,8 +111,6 @@ namespace UnityEngine
 		}
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
-		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-		public void Rotate(Vector3 eulers, Space relativeTo) { Turn(Quaternion.Euler(eulers), relativeTo); }
 		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
 		public void Rotate(Vector3 axis, float angle, Space relativeTo) { Turn(Quaternion.AngleAxis(angle, axis), relativeTo); }
 		void Turn(Quaternion q, Space relativeTo)
@@ -133,11 +129,6 @@ namespace UnityEngine
 		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 anchoredPosition
-		{
-			get { return new Vector2(mLocalPosition.x, mLocalPosition.y); }
-			set { mLocalPosition = new Vector3(value.x, value.y, mLocalPosition.z); }
-		}
 		/// <summary>Size from sizeDelta plus the stretched share of a RectTransform parent, placed around the pivot.</summary>
 		public Rect rect
 		{
@@ -157,7 +148,6 @@ namespace UnityEngine
 
 	public class UnityException : System.Exception
 	{
-		public UnityException() { }
 		public UnityException(string message) : base(message) { }
 	}
 }

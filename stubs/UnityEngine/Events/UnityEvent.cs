@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Events.UnityEvent, UnityEventBase and UnityAction (Unity engine): persistent calls
-// (set by the prefab loader, as the inspector would) run first, then the listeners added at run time.
+// Stand-in for UnityEngine.Events.UnityEvent and UnityEventBase (Unity engine): the persistent calls, set by the
+// prefab loader as the inspector would.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -7,9 +7,6 @@ using System.Reflection;
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
-
 	public abstract class UnityEventBase
 	{
 		sealed class PersistentCall
@@ -96,19 +93,9 @@ namespace UnityEngine.Events
 
 	public class UnityEvent : UnityEventBase
 	{
-		readonly List<UnityAction> mListeners = new List<UnityAction>();
-
-		public UnityEvent() { }
-
-		public void AddListener(UnityAction call) { if (call != null) mListeners.Add(call); }
-		public void RemoveListener(UnityAction call) { mListeners.Remove(call); }
-		/// <summary>Removes the runtime listeners (not the persistent calls).</summary>
-		public void RemoveAllListeners() { mListeners.Clear(); }
-
 		public void Invoke()
 		{
 			InvokePersistent();
-			foreach (UnityAction a in mListeners.ToArray()) a();
 		}
 	}
 }

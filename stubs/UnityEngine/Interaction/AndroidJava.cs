@@ -10,7 +10,6 @@ namespace UnityEngine
 		internal const string Unavailable = "Android Java bridge is not available in the editor";
 
 		protected AndroidJavaObject() { }
-		public AndroidJavaObject(string className, params object[] args) { throw new InvalidOperationException(Unavailable + " (" + className + ")"); }
 
 		public void CallStatic(string methodName, params object[] args) { throw new InvalidOperationException(Unavailable); }
 		public T GetStatic<T>(string fieldName) { throw new InvalidOperationException(Unavailable); }

@@ -6,8 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public class Camera : Behaviour
 	{
 		[SerializeField] bool m_Orthographic = true;
@@ -15,22 +13,15 @@ namespace UnityEngine
 		[SerializeField] float m_FieldOfView = 60f;
 		[SerializeField] float m_Depth;
 		[SerializeField] int m_CullingMask = -1;
-		[SerializeField] CameraClearFlags m_ClearFlags = CameraClearFlags.SolidColor;
-		[SerializeField] Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		[SerializeField] Rect m_Rect = new Rect(0, 0, 1, 1);
 		RenderTexture mTargetTexture;
 		float mAspect = -1f;
 
 		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
 		public float depth { get { return m_Depth; } set { m_Depth = value; } }
 		public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
-		public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
-		public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
 		public RenderTexture targetTexture { get { return mTargetTexture; } set { mTargetTexture = value; } }
-		/// <summary>The viewport rectangle, normalised (0..1) on the target.</summary>
-		public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
 
 		/// <summary>Width / height of the view (follows the target unless set).</summary>
 		public float aspect

@@ -8,8 +8,7 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
+		Return = 13, Escape = 27, Space = 32,
 	}
 
 	public static class Input
@@ -24,7 +23,7 @@ namespace UnityEngine
 
 		static Vector3 sMouse;
 		static readonly bool[] sHeld = new bool[3], sDown = new bool[3], sUp = new bool[3];
-		static readonly HashSet<KeyCode> sKeyHeld = new HashSet<KeyCode>(), sKeyDown = new HashSet<KeyCode>(), sKeyUp = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> sKeyUp = new HashSet<KeyCode>();
 		static readonly List<KeyCode> sKeyRelease = new List<KeyCode>();
 		static GameObject sMouseTarget;
 
@@ -33,12 +32,9 @@ namespace UnityEngine
 		/// <summary>The pointer in screen pixels (0..Screen.width, 0..Screen.height), z = 0.</summary>
 		public static Vector3 mousePosition { get { return sMouse; } internal set { sMouse = value; } }
 
-		public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && sHeld[button]; }
 		public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && sDown[button]; }
 		public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && sUp[button]; }
 
-		public static bool GetKey(KeyCode key) { return sKeyHeld.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return sKeyDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return sKeyUp.Contains(key); }
 
 		/// <summary>Clears every key, button, queued event, the mouse target and the web requests in flight.</summary>
@@ -47,7 +43,7 @@ namespace UnityEngine
 			sPointerQueue.Clear(); sKeyQueue.Clear(); sQueuedHeld = false;
 			sMouse = new Vector3(0, 0, 0);
 			for (int i = 0; i < 3; i++) sHeld[i] = sDown[i] = sUp[i] = false;
-			sKeyHeld.Clear(); sKeyDown.Clear(); sKeyUp.Clear(); sKeyRelease.Clear();
+			sKeyUp.Clear(); sKeyRelease.Clear();
 			sMouseTarget = null;
 			multiTouchEnabled = true;
 			Networking.WebShared.Forget();
@@ -59,17 +55,12 @@ namespace UnityEngine
 		{
 			Networking.WebShared.Settle();
 			for (int i = 0; i < 3; i++) sDown[i] = sUp[i] = false;
-			sKeyDown.Clear(); sKeyUp.Clear();
+			sKeyUp.Clear();
 
 			// A key pressed last frame is released this frame.
-			foreach (KeyCode k in sKeyRelease) { sKeyHeld.Remove(k); sKeyUp.Add(k); }
+			sKeyUp.UnionWith(sKeyRelease);
 			sKeyRelease.Clear();
-			if (sKeyQueue.Count > 0)
-			{
-				KeyCode k = sKeyQueue.Dequeue();
-				if (sKeyHeld.Add(k)) sKeyDown.Add(k);
-				sKeyRelease.Add(k);
-			}
+			if (sKeyQueue.Count > 0) sKeyRelease.Add(sKeyQueue.Dequeue());
 
 			if (sPointerQueue.Count > 0)
 			{
@@ -173,11 +164,8 @@ namespace UnityEngine.Headless
 			for (int i = 1; i <= steps; i++) Move(x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps);
 		}
 
-		/// <summary>Queues a key press: GetKeyDown/GetKey true on one frame, GetKeyUp true on the next.</summary>
+		/// <summary>Queues a key press: down on one frame, GetKeyUp true on the next.</summary>
 		public static void Key(KeyCode key) { Input.sKeyQueue.Enqueue(key); }
-
-		/// <summary>Pointer events and key presses queued and not yet applied (each takes one frame).</summary>
-		public static int Pending { get { return Input.sPointerQueue.Count + Input.sKeyQueue.Count; } }
 
 		/// <summary>
 		/// Presses and releases the object at once: an interactable UI Button's onClick, else OnMouseDown,
@@ -213,9 +201,6 @@ namespace UnityEngine.Headless
 			Input.Send(go, "OnMouseUp");
 			return handled;
 		}
-
-		/// <summary>Clears all input state and queued events.</summary>
-		public static void Reset() { Input.ResetState(); }
 
 		static void Enqueue(Input.PointerKind kind, float x, float y)
 		{

@@ -15,26 +15,11 @@ namespace UnityEngine
 			sNames[5] = "UI"; sNames[8] = "Bullet"; sNames[9] = "Bubble"; sNames[10] = "OBJ";
 		}
 
-		int mMask;
-		public int value { get { return mMask; } set { mMask = value; } }
-
-		public static implicit operator int(LayerMask m) { return m.mMask; }
-		public static implicit operator LayerMask(int v) { LayerMask m; m.mMask = v; return m; }
-
 		public static int NameToLayer(string layerName)
 		{
 			for (int i = 0; i < 32; i++)
 				if (sNames[i] != null && sNames[i] == layerName) return i;
 			return -1;
-		}
-
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? sNames[layer] ?? "" : ""; }
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
-			return mask;
 		}
 	}
 
@@ -201,7 +186,6 @@ namespace UnityEngine
 	public static class Physics2D
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);
-		public const int AllLayers = -1;
 
 		/// <summary>Live colliders in hierarchy order whose layer is in the mask and that pass the test.</summary>
 		internal static List<Collider2D> Query(int layerMask, Func<Collider2D, WorldXform, bool> test)
@@ -222,21 +206,9 @@ namespace UnityEngine
 			return n;
 		}
 
-		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
-		{
-			var hits = Query(layerMask, (c, w) => c.ContainsPoint(w, point.x, point.y));
-			return hits.Count > 0 ? hits[0] : null;
-		}
-
 		public static int OverlapPointNonAlloc(Vector2 point, Collider2D[] results, int layerMask = DefaultRaycastLayers)
 		{
 			return Fill(Query(layerMask, (c, w) => c.ContainsPoint(w, point.x, point.y)), results);
-		}
-
-		public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
-		{
-			var hits = Query(layerMask, (c, w) => c.OverlapsCircle(w, point.x, point.y, radius));
-			return hits.Count > 0 ? hits[0] : null;
 		}
 
 		public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DefaultRaycastLayers)

@@ -132,7 +132,6 @@ namespace UnityEngine.Networking
 	{
 		internal UnityWebRequest mOwner;
 
-		public byte[] data { get { return mOwner != null && mOwner.isDone ? mOwner.Result.data : null; } }
 		public string text { get { return mOwner != null && mOwner.isDone ? WebShared.Text(mOwner.Result.data) : ""; } }
 		public void Dispose() { }
 	}
@@ -154,8 +153,6 @@ namespace UnityEngine.Networking
 		readonly CancellationTokenSource mCancel = new CancellationTokenSource();
 		DownloadHandler mDownloadHandler;
 
-		public UnityWebRequest() { method = kHttpVerbGET; }
-		public UnityWebRequest(string url) : this() { this.url = url; }
 		public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 
 		public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, kHttpVerbGET) { downloadHandler = new DownloadHandlerBuffer() }; }
@@ -186,7 +183,6 @@ namespace UnityEngine.Networking
 		public bool isDone { get { return mJob != null && mJob.done; } }
 		/// <summary>Null until done and on success; else "HTTP/1.1 404 Not Found" or the failure's message.</summary>
 		public string error { get { return isDone ? Result.error : null; } }
-		public long responseCode { get { return isDone ? Result.code : -1; } }
 
 		public void Dispose() { if (mJob != null && !mJob.done) mCancel.Cancel(); }
 	}

@@ -40,18 +40,6 @@ namespace UnityEngine
 		public byte[] bytes { get { WebResult r = Result; return r != null ? r.data : new byte[0]; } }
 		public string text { get { return WebShared.Text(bytes); } }
 
-		/// <summary>The body decoded as an image (a new texture on each call, as in Unity).</summary>
-		public Texture2D texture
-		{
-			get
-			{
-				var tex = new Texture2D(2, 2);
-				byte[] b = bytes;
-				if (b.Length > 0) tex.LoadImage(b);
-				return tex;
-			}
-		}
-
 		/// <summary>A clip named after the file, once the download succeeded (no decoding: nothing plays sound here).</summary>
 		public AudioClip GetAudioClip()
 		{

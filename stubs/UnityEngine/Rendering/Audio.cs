@@ -8,15 +8,13 @@ namespace UnityEngine
 	{
 		AudioClip mClip;
 		bool mPlaying, mPaused;
-		float mBaseReal, mBasePos, mOneShotEnd = float.NegativeInfinity;
+		float mBaseReal, mBasePos;
 
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
 		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
-		public float spatialBlend { get; set; }
-		public int priority { get; set; } = 128;
 
 		static float Now => Time.realtimeSinceStartup;
 		float Length => mClip != null ? mClip.length : 0f;
@@ -29,33 +27,17 @@ namespace UnityEngine
 		}
 
 		bool ClipRunning => mPlaying && mClip != null && (loop || Position < Length);
-		public bool isPlaying => isActiveAndEnabled && ((ClipRunning && !mPaused) || Now < mOneShotEnd);
-
-		public float time {
-			get { float p = Position; return ClipRunning ? (loop && Length > 0 ? p % Length : p) : 0f; }
-			set { if (mPlaying) { mBasePos = Math.Max(0f, value); mBaseReal = Now; } }
-		}
+		public bool isPlaying => isActiveAndEnabled && ClipRunning && !mPaused;
 
 		public void Play()
 		{
 			if (mClip == null || !isActiveAndEnabled) return;
 			mPlaying = true; mPaused = false; mBasePos = 0f; mBaseReal = Now;
 		}
-		public void Play(ulong delay) => Play();
-		public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1f);
-		public void PlayOneShot(AudioClip c, float volumeScale)
-		{
-			if (c == null || !isActiveAndEnabled) return;
-			mOneShotEnd = Math.Max(mOneShotEnd, Now + c.length / Math.Max(0.01f, Math.Abs(pitch)));
-		}
-		public void Stop() { mPlaying = false; mPaused = false; mOneShotEnd = float.NegativeInfinity; }
+		public void Stop() { mPlaying = false; mPaused = false; }
 		public void Pause() { if (ClipRunning && !mPaused) { mBasePos = Position; mPaused = true; } }
 		public void UnPause() { if (mPaused) { mPaused = false; mBaseReal = Now; } }
 	}
 
-	public sealed class AudioListener : Behaviour
-	{
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
-	}
+	public sealed class AudioListener : Behaviour { }
 }

@@ -399,6 +399,7 @@ namespace UnityEngine
 			catch (Exception e) { Debug.LogException(e); }
 			RunStarts();
 			RunUpdates(false);
+			Animator.TickEvents();
 			RunInvokes();
 			RunCoroutines(false);
 			RunUpdates(true);

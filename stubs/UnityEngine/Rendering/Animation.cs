@@ -43,14 +43,23 @@ namespace UnityEngine
 			mBaseTime = Now;
 			mBaseNorm = normalizedTime;
 			mEventPending = !string.IsNullOrEmpty(endEvent) && normalizedTime < 1f;
-			if (mEventPending) AnimatorClock.Watch(this);
+			if (mEventPending && !sWatched.Contains(this)) sWatched.Add(this);
 		}
 
 		void Set(string n, object v) { Dictionary<string, object> d = new Dictionary<string, object>(mParams); if (v == null) d.Remove(n); else d[n] = v; mParams = d; }
 		public void SetInteger(string name, int value) { Set(name, value); }
 
-		/// <summary>Called each frame while an end event is pending: sends it once the state has ended.</summary>
-		internal bool TickEvent()
+		static readonly List<Animator> sWatched = new List<Animator>();
+
+		/// <summary>Run by the frame loop after Update: sends the end events of the states that have ended.</summary>
+		internal static void TickEvents()
+		{
+			foreach (Animator a in sWatched.ToArray())
+				if (!a.TickEvent()) sWatched.Remove(a);
+		}
+
+		/// <summary>While an end event is pending: sends it once the state has ended; false when none is left.</summary>
+		bool TickEvent()
 		{
 			if (!mEventPending || this == null) return false;
 			if (!isActiveAndEnabled) return true;
@@ -58,30 +67,6 @@ namespace UnityEngine
 			mEventPending = false;
 			gameObject.SendMessage(endEvent, SendMessageOptions.DontRequireReceiver);
 			return false;
-		}
-	}
-
-	/// <summary>Runs pending animation end events every frame (a hidden object that survives scene loads).</summary>
-	sealed class AnimatorClock : MonoBehaviour
-	{
-		static AnimatorClock sClock;
-		static readonly List<Animator> sWatched = new List<Animator>();
-
-		internal static void Watch(Animator a)
-		{
-			if (!sWatched.Contains(a)) sWatched.Add(a);
-			if (sClock == null) {
-				GameObject go = new GameObject("~AnimatorClock");
-				DontDestroyOnLoad(go);
-				sClock = go.AddComponent<AnimatorClock>();
-			}
-		}
-
-		void Update()
-		{
-			Animator[] list = sWatched.ToArray();
-			foreach (Animator a in list)
-				if (!a.TickEvent()) sWatched.Remove(a);
 		}
 	}
 

@@ -60,15 +60,7 @@ namespace Host
 						Player.RunFrames(1);
 						break;
 					case "touch": PlayerInput.Touch(F(w[1]), F(w[2])); Player.RunFrames(1); break;
-					case "drag":
-						PlayerInput.Touch(F(w[1]), F(w[2]));
-						Player.RunFrames(1);
-						for (int s = 1; s <= 5; s++)
-						{
-							PlayerInput.Move(F(w[1]) + (F(w[3]) - F(w[1])) * s / 5, F(w[2]) + (F(w[4]) - F(w[2])) * s / 5);
-							Player.RunFrames(1);
-						}
-						break;
+					case "drag": PlayerInput.Drag(F(w[1]), F(w[2]), F(w[3]), F(w[4])); Player.RunFrames(6); break;
 					case "release": PlayerInput.Release(); Player.RunFrames(1); break;
 					case "key": PlayerInput.Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); Player.RunFrames(2); break;
 					case "screen": Console.Write(ScreenDump.Dump()); break;

@@ -193,9 +193,8 @@ namespace UnityEngine.Headless
 			}
 			bool handled = false;
 			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-				for (Type t = mb.GetType(); t != null && t != typeof(MonoBehaviour) && !handled; t = t.BaseType)
-					foreach (string m in new[] { "OnMouseDown", "OnMouseUpAsButton", "OnMouseUp" })
-						if (t.GetMethod(m, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null) handled = true;
+				foreach (string m in new[] { "OnMouseDown", "OnMouseUpAsButton", "OnMouseUp" })
+					handled |= Engine.FindMethod(mb.GetType(), m, -1) != null;
 			Input.Send(go, "OnMouseDown");
 			Input.Send(go, "OnMouseUpAsButton");
 			Input.Send(go, "OnMouseUp");

@@ -39,7 +39,7 @@ namespace UnityEngine
 				Transform c = chain[i];
 				Quaternion q = c.localRotation;
 				Vector3 s = c.localScale;
-				Vector3 lx = Rotate(q, new Vector3(s.x, 0, 0)), ly = Rotate(q, new Vector3(0, s.y, 0)), lz = Rotate(q, new Vector3(0, 0, s.z));
+				Vector3 lx = q * new Vector3(s.x, 0, 0), ly = q * new Vector3(0, s.y, 0), lz = q * new Vector3(0, 0, s.z);
 				WorldXform n;
 				n.ax = w.Dir(lx); n.ay = w.Dir(ly); n.az = w.Dir(lz);
 				n.t = w.Point(c.localPosition);
@@ -72,14 +72,6 @@ namespace UnityEngine
 			lx = (dx * ay.y - ay.x * dy) / det;
 			ly = (ax.x * dy - dx * ax.y) / det;
 			return true;
-		}
-
-		public static Vector3 Rotate(Quaternion q, Vector3 v)
-		{
-			// v + 2w(u x v) + 2u x (u x v), u = (q.x, q.y, q.z)
-			float cx = q.y * v.z - q.z * v.y, cy = q.z * v.x - q.x * v.z, cz = q.x * v.y - q.y * v.x;
-			float ddx = q.y * cz - q.z * cy, ddy = q.z * cx - q.x * cz, ddz = q.x * cy - q.y * cx;
-			return new Vector3(v.x + 2 * (q.w * cx + ddx), v.y + 2 * (q.w * cy + ddy), v.z + 2 * (q.w * cz + ddz));
 		}
 	}
 

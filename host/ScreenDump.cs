@@ -59,7 +59,9 @@ namespace Host
 			StageScrollItem cell = t.GetComponent<StageScrollItem>();
 			if (cell != null)
 			{
-				sb.AppendLine(path + ": " + Cell(cell));
+				// The list shows only the cells inside its area, the ScrollPanel's collider.
+				if (Object.FindObjectOfType<ScrollPanel>().GetComponent<Collider2D>().OverlapPoint(t.position))
+					sb.AppendLine(path + ": " + Cell(cell));
 				return;
 			}
 			foreach (string item in Items(t.gameObject))
@@ -81,7 +83,7 @@ namespace Host
 				yield return "sprite " + (sr.sprite.name.Length > 0 ? sr.sprite.name : "(" + sr.sprite.texture.width + "x" + sr.sprite.texture.height + " image)");
 			UnityEngine.UI.Image img = go.GetComponent<UnityEngine.UI.Image>();
 			if (img != null && img.enabled && img.sprite != null)
-				yield return "image " + img.sprite.name + (img.color.a < 1f ? " (faded)" : "");
+				yield return "image " + img.sprite.name + (img.color.a < 1f ? " (faded)" : "") + (img.color == Color.gray ? " (gray)" : "");
 			tk2dBaseSprite tk = go.GetComponent<tk2dBaseSprite>();
 			if (tk != null && tk.CurrentSprite != null)
 				yield return "sprite " + tk.CurrentSprite.name;

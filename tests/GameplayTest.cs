@@ -19,11 +19,11 @@ namespace Tests
 		static BubbleMgr Mgr { get { return Object.FindObjectOfType<BubbleMgr>(); } }
 		Bullet mBullet;
 
-		void Play(int _stage, int _mode = 0)
+		void Play(int _stage, int _mode = 0, int _seed = 5)
 		{
 			Boot();
 			Wait(() => Window("ModeSelect"), 600);
-			SOLVITIX.Math.RandSeed(5);
+			SOLVITIX.Math.RandSeed(_seed);
 			if (_stage == 1) Click("ButtonMode" + _mode);
 			else { PlayerData.GameMode = _mode; Menu.GoGame(_stage); }
 			Wait(Ready);
@@ -297,6 +297,9 @@ namespace Tests
 			UnityEngine.UI.Text text = Player.Find("TutorialGroup/TextTutorial").GetComponent<UnityEngine.UI.Text>();
 			Assert.Equal(TextData.GetText(89), text.text);
 			Assert.Equal(0, BubbleMgr.TimeScale);
+			Click("ButtonPause");	// on screen, pause does nothing during the tutorial (the back key would end it)
+			Assert.Equal((eTUTORIAL_TYPE.MATCH3, 1), (Game.TutorialType, Game.TutorialStep));
+			Assert.False(Window("PopupPause"));
 			PlayerInput.Touch(360, 180);	// the launcher is held still: the marked pair sits above it
 			PlayerInput.Release();
 			Wait(() => Game.TutorialStep == 2 && Shown("TutorialGroup"), 300);
@@ -305,6 +308,60 @@ namespace Tests
 			Click("Gamma");
 			Assert.Equal(eTUTORIAL_TYPE.NONE, Game.TutorialType);
 			Assert.Equal(1, BubbleMgr.TimeScale);
+		}
+
+		[Fact]
+		public void AShotThatClearsTheWholeTrackStillLoadsAColourAndPlayGoesOn()
+		{
+			Play(1, 0, 8);
+			eCOLOR_TYPE c = mBullet.COLOR;
+			Assert.Equal(c, Player.Find("Cannon/NextBullet").GetComponent<Bullet>().COLOR);
+			int i = Target();
+			PlayerInput.Touch(360 + 100 * G.CANNON.X, 180);
+			PlayerInput.Move(360 + 100 * MidX(i), 180);
+			PlayerInput.Release();
+			// Until the shot lands every marble on the track is of its colour: it clears them all, and the
+			// reload finds only the colour that the launcher may not hold a third time in a row.
+			bool done = System.Threading.Tasks.Task.Run(() =>
+			{
+				for (int k = 0; k < 100 && Game.SCORE == 0; k++)
+				{
+					foreach (Bubble b in Mgr.transform.Find("LiveGroup").GetComponentsInChildren<Bubble>()) b.SetColor(c, c);
+					Player.RunFrames(1);
+				}
+				Player.RunFrames(60);
+			}).Wait(20000);
+			Assert.True(done, "the game froze");
+			Assert.True(Game.SCORE >= 100);
+			Wait(Ready);
+			Assert.NotEqual(eCOLOR_TYPE.NONE, mBullet.COLOR);
+			Assert.True(Chain().Count > 0);
+		}
+
+		[Fact]
+		public void AMatchDuringAShotsSlideLeavesNoClearedMarbleToRespawn()
+		{
+			// Stage 2 played with seeded dice and shots: near the start, a roll-back match takes the marble next to
+			// a sliding shot; the cleared marble must not be queued to spawn again (as a colourless, dead tail).
+			Play(2, 0, 17);
+			Wait(() => Game.TutorialStep == 1 && Shown("TutorialGroup"));
+			PlayerInput.Touch(360, 180);
+			PlayerInput.Release();
+			Wait(() => Game.TutorialStep == 2 && Shown("TutorialGroup"), 300);
+			Click("Gamma");
+			System.Random rnd = new System.Random(17);
+			for (int f = 0; f < 2000; f += 5)
+			{
+				if (Shown("PopupContinue/Canvas/Panel")) { Player.RunFrames(60); PlayerInput.Click(Player.Find("ButtonContinue")); Player.RunFrames(5); continue; }
+				if (f % 25 == 0 && Ready())
+				{
+					PlayerInput.Touch(360 + 100 * G.CANNON.X, 180);
+					PlayerInput.Move(360 + 100 * (float)(rnd.NextDouble() * 5 - 2.5), 180);
+					PlayerInput.Release();
+				}
+				Player.RunFrames(5);
+				Assert.DoesNotContain(Mgr.GetComponentsInChildren<Bubble>(true), b => b.COLOR == eCOLOR_TYPE.NONE && b.transform.parent.name != "DeadGroup");
+			}
 		}
 
 		[Fact]

@@ -1467,7 +1467,9 @@ namespace SOLVITIX
 				next_pos = Vector3.Slerp(_start, next_pos, per);
 				_bubble.SetPos(new Vector3(next_pos.x, next_pos.y, z));
 				
-				if (bubble_temp != null)
+				// A neighbour that a match has removed meanwhile is left alone: pushed back past the
+				// start, its cleared marble would be queued for respawn.
+				if (bubble_temp != null && bubble_temp.IsLive)
 				{
 					distance = Vector2.Distance(_bubble.POS, bubble_temp.POS);
 					// A neighbour closer than one marble width is pushed aside in proportion to

@@ -217,6 +217,9 @@ namespace SOLVITIX
             int end = mColorLists.Count - 1;
             eCOLOR_TYPE src;
             int cnt;
+            // When the track holds only the rejected colour, every draw is rejected; the hundredth
+            // draw is taken as it is.
+            int tries = 0;
             do
             {
                 src = Game.Instance.GetExistRandomColor();
@@ -233,7 +236,7 @@ namespace SOLVITIX
                         break;
                     }
                 }
-            } while (cnt >= sameColorNum);
+            } while (cnt >= sameColorNum && ++tries < 100);
 
             return src;
         }

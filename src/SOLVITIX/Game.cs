@@ -529,10 +529,11 @@ namespace SOLVITIX {
 			eCOLOR_TYPE	ret = eCOLOR_TYPE.RED;
 			bool	isSet = false;
 			// This loops until it finds a colour that is still on the track. If none of the
-			// allowed colours remain, it never returns.
+			// allowed colours remain, the first draw is taken.
+			bool	isNone	= !mMakeMarbleColors.GetRange( 0, MAX_MABLE_COLOR ).Exists( mBubbleMgr.IsExistColor );
 			while( false == isSet ) {
 				ret	= GetRandomColor();
-				if( mBubbleMgr.IsExistColor( ret ) ) {
+				if( isNone || mBubbleMgr.IsExistColor( ret ) ) {
 					isSet = true;
 					break;
 				}

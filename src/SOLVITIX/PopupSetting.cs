@@ -113,6 +113,7 @@ namespace SOLVITIX
                 }
                 else
                 {
+                    RefreshLoginState();
                     ToastMsg.Instance.Show(TextData.GetText(63), 1f);
                 }
             });

@@ -38,8 +38,7 @@ namespace Tests
 
 		static List<Bubble> Chain()
 		{
-			int n = Mgr.transform.Find("LiveGroup").childCount;
-			return Enumerable.Range(0, n).Select(i => Mgr.GetLiveBubble(i)).ToList();
+			return ((List<Bubble>)typeof(BubbleMgr).GetField("mBubbles", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Mgr)).ToList();
 		}
 
 		// Paints the chain in two colours other than _c, alternating, so that no run of three stands anywhere.
@@ -338,18 +337,20 @@ namespace Tests
 			Assert.True(Chain().Count > 0);
 		}
 
-		[Fact]
-		public void AMatchDuringAShotsSlideLeavesNoClearedMarbleToRespawn()
+		[Theory]
+		[InlineData(17), InlineData(69)]
+		public void AMarbleNearTheStartIsNotRespawnedWhileTheChainHoldsIt(int _seed)
 		{
-			// Stage 2 played with seeded dice and shots: near the start, a roll-back match takes the marble next to
-			// a sliding shot; the cleared marble must not be queued to spawn again (as a colourless, dead tail).
-			Play(2, 0, 17);
+			// Stage 2 played with seeded dice and shots. Seed 17: near the start, a roll-back match takes the marble
+			// next to a sliding shot; the cleared marble must not be queued to spawn again (as a colourless, dead tail).
+			// Seed 69: a shot slides in behind a tail at the start; it must not be queued while the slide owns it.
+			Play(2, 0, _seed);
 			Wait(() => Game.TutorialStep == 1 && Shown("TutorialGroup"));
 			PlayerInput.Touch(360, 180);
 			PlayerInput.Release();
 			Wait(() => Game.TutorialStep == 2 && Shown("TutorialGroup"), 300);
 			Click("Gamma");
-			System.Random rnd = new System.Random(17);
+			System.Random rnd = new System.Random(_seed);
 			for (int f = 0; f < 2000; f += 5)
 			{
 				if (Shown("PopupContinue/Canvas/Panel")) { Player.RunFrames(60); PlayerInput.Click(Player.Find("ButtonContinue")); Player.RunFrames(5); continue; }
@@ -361,7 +362,12 @@ namespace Tests
 				}
 				Player.RunFrames(5);
 				Assert.DoesNotContain(Mgr.GetComponentsInChildren<Bubble>(true), b => b.COLOR == eCOLOR_TYPE.NONE && b.transform.parent.name != "DeadGroup");
+				Assert.All(Chain(), b => Assert.Equal("LiveGroup", b.transform.parent.name));
 			}
+			if (Game.IsStageClear || Game.IsGameOver) return;
+			float len = Mgr.GetLiveBubble(0).MOVE_LEN;
+			Player.RunFrames(30);
+			Assert.NotEqual(len, Mgr.GetLiveBubble(0).MOVE_LEN);
 		}
 
 		[Fact]

@@ -1459,7 +1459,12 @@ namespace SOLVITIX
 				int waypoint = 0;
 				Vector2 next_pos = GetPosition(bubble_target.MOVE_LEN + _dir * bubble_size, ref waypoint);
 				
-				_bubble.Move(bubble_target, _dir, bubble_size);
+				// A slot before the track start is left to the Move after the slide. The shot is in the
+				// chain by then, so it is queued for respawn from there like any marble pushed past the start.
+				if (bubble_target.MOVE_LEN + _dir * bubble_size >= 0)
+				{
+					_bubble.Move(bubble_target, _dir, bubble_size);
+				}
 
 				// Slerp from the hit point toward the slot next to the target. per goes 0, 0.2,
 				// 0.4, 0.6, 0.8, so the last step is applied at end-of-loop by the Move call

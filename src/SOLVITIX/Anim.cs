@@ -67,12 +67,13 @@ namespace SOLVITIX
                 IsActive      = false;
             }
 
-            if ( mOnFinish != null )
-            {
-                mOnFinish.Invoke ();
-            }
-
+            FuncCallback    onFinish    = mOnFinish;
             mOnFinish   = null;
+
+            if ( onFinish != null )
+            {
+                onFinish.Invoke ();
+            }
         }
 
         /// <summary>

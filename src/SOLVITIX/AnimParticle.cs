@@ -64,8 +64,6 @@ namespace SOLVITIX
 
         public override void    Stop ()
         {
-            base.Stop();
-
             if ( mParticleSystems != null )
             {
                 for ( int i = 0 ; i < mParticleSystems.Length ; i++ )
@@ -75,6 +73,9 @@ namespace SOLVITIX
                     mParticleSystems[i].Clear();
                 }
             }
+
+            // Last, so a finish callback that plays the effect again keeps its particles.
+            base.Stop();
         }
     }
 }

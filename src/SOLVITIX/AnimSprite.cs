@@ -132,7 +132,6 @@ namespace SOLVITIX
             {
                 yield return StartCoroutine( WaitForSeconds ( delay ) );
 
-                mSpriteRenderer.sprite  = m_Sprites[ mIndex ];
                 mIndex++;
 
                 if ( mIndex >= max_cnt )
@@ -142,6 +141,8 @@ namespace SOLVITIX
                     // A non-looping animation hides itself after its final frame.
                     if ( !m_IsLoop )    break;
                 }
+
+                mSpriteRenderer.sprite  = m_Sprites[ mIndex ];
             }
 
             Stop ();

@@ -85,9 +85,7 @@ namespace SOLVITIX
 		{
 			base.OnFree();
 			MGR						= null;
-			// Clears the shared buffer for every marble; OnInit recreates it when it finds it
-			// null.
-			mHitColliderObjs		= null;
+			// The shared buffer is kept: other marbles still use it.
 			mChameleonCoroutine		= null;
 			mImgTypeCoroutine		= null;
 			mBarrierExplosion		= null;

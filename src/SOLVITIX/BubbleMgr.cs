@@ -1496,6 +1496,9 @@ namespace SOLVITIX
 			}
 			yield return EndOfFrame;
 			
+			// Marbles removed during the slide shift the slot as far as they shift the target.
+			int target_idx = mBubbles.IndexOf(bubble_target);
+			if (target_idx >= 0) _insertIdx += target_idx - _targetIdx;
 			// Both the list index and the sibling index are set, because UpdateAnimGreenMagic
 			// rebuilds mBubbles from mLiveGroup child order. The two orders must stay equal.
 			mBubbles.Insert(_insertIdx, _bubble);
@@ -2248,9 +2251,9 @@ namespace SOLVITIX
 								temp.Add(mBubbles[matches[j]]);
 							}
 							ret.Add(temp);
-							// Jumps past the matched run. The loop's own i++ also skips the marble
+							// Jumps to the run's last marble; the loop's own i++ then checks the pair
 							// right after the run.
-							i = matches[matches.Count - 1] + 1;
+							i = matches[matches.Count - 1];
 							temp = null;
 						}
 					}

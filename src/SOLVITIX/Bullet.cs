@@ -70,7 +70,6 @@ namespace SOLVITIX {
 			base.OnFree();
 
 			mOnCallback				= null;
-			mHitColliderObjs		= null;
 
 			mMainCam				= null;
 
@@ -191,7 +190,6 @@ namespace SOLVITIX {
 					for( int n = 0; n < bubble_list.Count; ++n ) {
 						Bubble bubble			= bubble_list[ n ];
 						Vector3 bubble_pos		= bubble.SELF.position;
-						colPos					= bubble_pos;
 
 						// Only bubbles at Z 0 or below that sit at or above the shot are
 						// considered; bubbles below it cannot be struck by an upward shot.
@@ -386,8 +384,8 @@ namespace SOLVITIX {
 		}
 
 		/// <summary>
-		/// Shared by every Bullet; OnFree of any instance sets it to null and the next OnInit
-		/// recreates it.
+		/// Shared by every Bullet and the static checks; the first OnInit creates it and it is kept,
+		/// since freeing one Bullet must not take it from the others.
 		/// </summary>
 		protected static Collider2D[] mHitColliderObjs		= null;
 	}

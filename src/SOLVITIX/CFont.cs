@@ -31,7 +31,7 @@ namespace SOLVITIX {
 				// Arial at size 16 is the fallback.
 				if (fontName.IndexOf("droid sans") >= 0 || fontName.IndexOf("sans-serif") >= 0 || fontName.IndexOf("noto") >= 0)
 				{
-					mFont = Font.CreateDynamicFontFromOSFont(fontName, 16);
+					mFont = Font.CreateDynamicFontFromOSFont(fonts[i], 16);
 					return;
 				}
 			}

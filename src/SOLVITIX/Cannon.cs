@@ -383,7 +383,8 @@ namespace SOLVITIX
                             ShowItemButton();
                         }
                     }
-                    else if (ITEM_STATE == Cannon.eITEM_STATE.BOMB)
+                    // The bomb fires once: its placeholder leaves the queue when it does.
+                    else if (ITEM_STATE == Cannon.eITEM_STATE.BOMB && mColorLists[0] == eCOLOR_TYPE.NONE)
                     {
                         StartCoroutine(ShotBomb());
                     }

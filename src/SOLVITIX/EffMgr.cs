@@ -476,7 +476,7 @@ namespace SOLVITIX
         // エフェクト停止
         public void StopEffExplosion(eCOLOR_TYPE _color)
         {
-            if (mEffExplosions.ContainsKey(_color) == true)
+            if (mEffExplosions != null && mEffExplosions.ContainsKey(_color) == true)
             {
                 for (int i = 0; i < mEffExplosions[_color].Count; i++)
                 {
@@ -639,7 +639,7 @@ namespace SOLVITIX
         // 生成アニメーション停止
         public void StopEffCreation(eCOLOR_TYPE _color)
         {
-            if (mEffCreations.ContainsKey(_color) == true)
+            if (mEffCreations != null && mEffCreations.ContainsKey(_color) == true)
             {
                 for (int i = 0; i < mEffCreations[_color].Count; i++)
                 {
@@ -731,7 +731,7 @@ namespace SOLVITIX
         }
         public void StopEffMagicBubble(eCOLOR_TYPE _color)
         {
-            if (mEffMagicBubbles.ContainsKey(_color) == true)
+            if (mEffMagicBubbles != null && mEffMagicBubbles.ContainsKey(_color) == true)
             {
                 for (int i = 0; i < mEffMagicBubbles[_color].Count; i++)
                 {

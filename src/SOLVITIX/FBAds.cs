@@ -18,8 +18,8 @@ namespace SOLVITIX
 
         public void LoadInterstitial(string _adUnitID, Action<bool> _onLoaded)
         {
-            // Reset first so a show call cannot use the old ad while the new one loads.
-            IsLoaded = false;
+            // The old ad is freed first, so a show call cannot use it while the new one loads.
+            DestroyInterstitial();
             mOnInterstitialLoad = _onLoaded;
             mInterstitialAd = new AudienceNetwork.InterstitialAd(_adUnitID);
             mInterstitialAd.Register(gameObject);

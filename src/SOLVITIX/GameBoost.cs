@@ -175,7 +175,11 @@ namespace SOLVITIX {
 
 					var dic = Json.Deserialize(data) as Dictionary<string, System.Object>;
 
-					if( dic.ContainsKey("result") )
+					if( dic == null )
+					{
+						IsError = true;
+					}
+					else if( dic.ContainsKey("result") )
 					{
 						int result = int.Parse( dic["result"].ToString() );
 

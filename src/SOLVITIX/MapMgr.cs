@@ -282,9 +282,9 @@ namespace SOLVITIX
 			for (int i = 0; i < ObjParent.childCount; i++) {
 				UnityEngine.Transform t = ObjParent.GetChild(i);
 				Obj obj = new Obj();
-				// Defaults to prefab (1); it becomes image (0) only when the child has a
-				// SpriteRenderer. Anything else, including tk2d objects, saves as a prefab named
-				// after the transform.
+				// Defaults to prefab (1); it becomes image (0) when the child has a SpriteRenderer
+				// or is a tk2d sprite, as LoadByData builds images, named after its sprite. Anything
+				// else saves as a prefab named after the transform.
 				obj.type = 1;
 				{
 					int len = t.name.IndexOf("(");
@@ -295,12 +295,13 @@ namespace SOLVITIX
 					}
 				}
 				UnityEngine.SpriteRenderer sr = t.GetComponent<UnityEngine.SpriteRenderer>();
-				if (sr != null) {
+				tk2dSprite tk = t.GetComponent<tk2dSprite>();
+				if (sr != null || tk != null) {
 					obj.type = 0;
-					if (sr.sprite != null) {
+					if (sr != null && sr.sprite != null) {
 						obj.name = sr.sprite.name;
 					}
-					UnityEngine.Color32 color = (UnityEngine.Color32)sr.color;
+					UnityEngine.Color32 color = (UnityEngine.Color32)(sr != null ? sr.color : tk.color);
 					obj.color.r = color.r;
 					obj.color.g = color.g;
 					obj.color.b = color.b;

@@ -177,6 +177,11 @@ namespace SOLVITIX
             int idxCurr = mCurrStage;
 
             mCrossBannerImg.gameObject.SetActive(false);
+            if (mCrossBannerImg.sprite != null)
+            {
+                Destroy(mCrossBannerImg.sprite.texture);
+                Destroy(mCrossBannerImg.sprite);
+            }
             mCrossBannerImg.sprite = null;
             // The cross banner is considered only once the current stage is past 4.
             if (idxCurr > 4)
@@ -299,13 +304,14 @@ namespace SOLVITIX
             float x = 3.3f;
             float y = 0.86f;
 
-            // The banners sit inside the scroll area, so a press on them must not press a stage.
+            // The banners sit inside the scroll area, so a press on them must not press a stage. The
+            // cross banner keeps its last row while hidden, so its rect counts only while it shows.
             if (Math.IsInRect(_pos.x, _pos.y, mHelpBanner.position.x - x, mHelpBanner.position.y - y, CROSS_BANNER_WIDTH, CROSS_BANNER_HEIGHT))
             {
                 return;
             }
 
-            if (Math.IsInRect(_pos.x, _pos.y, mCrossBanner.position.x - x, mCrossBanner.position.y - y, CROSS_BANNER_WIDTH, CROSS_BANNER_HEIGHT))
+            if (mCrossBannerImg.gameObject.activeSelf && Math.IsInRect(_pos.x, _pos.y, mCrossBanner.position.x - x, mCrossBanner.position.y - y, CROSS_BANNER_WIDTH, CROSS_BANNER_HEIGHT))
             {
                 return;
             }
@@ -348,7 +354,7 @@ namespace SOLVITIX
             }
             else
             {
-                if (Math.IsInRect(_pos.x, _pos.y, mCrossBanner.position.x - x, mCrossBanner.position.y - y, CROSS_BANNER_WIDTH, CROSS_BANNER_HEIGHT))
+                if (mCrossBannerImg.gameObject.activeSelf && Math.IsInRect(_pos.x, _pos.y, mCrossBanner.position.x - x, mCrossBanner.position.y - y, CROSS_BANNER_WIDTH, CROSS_BANNER_HEIGHT))
                 {
                     ClickBanner();
                     return;

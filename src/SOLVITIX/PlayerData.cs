@@ -480,14 +480,14 @@ namespace SOLVITIX
         }
 
         /// <summary>
-        /// Returns the first stage with no positive score, 1-based; when every slot is filled it
-        /// returns the stage count.
+        /// Returns the first stage with no positive score, 1-based; when every stage has a score
+        /// it returns the stage count.
         /// </summary>
         public static int GetCurrStage(int _mode)
         {
             if (_mode == (int)eMODE_TYPE.NORMAL)
             {
-                for (int i = 0; i < mData.scores.Length; ++i)
+                for (int i = 0; i < StageData.MAX_CNT; ++i)
                 {
                     if (mData.scores[i] <= 0)
                         return i + 1;
@@ -495,7 +495,7 @@ namespace SOLVITIX
             }
             else
             {
-                for (int i = 0; i < mData.scores_turn.Length; ++i)
+                for (int i = 0; i < StageData.MAX_CNT; ++i)
                 {
                     if (mData.scores_turn[i] <= 0)
                         return i + 1;
@@ -508,8 +508,7 @@ namespace SOLVITIX
 
         public static void AddAchievement(eACHIEVEMENT_TYPE _type, int _a)
         {
-            // Adds exactly 1 whatever _a holds.
-            SetAchievement(_type, GetAchievement(_type) + 1);
+            SetAchievement(_type, GetAchievement(_type) + _a);
         }
 
         public static int GetAchievement(eACHIEVEMENT_TYPE _type)

@@ -119,8 +119,9 @@ namespace SOLVITIX
         yield return EndOfFrame;
 
         t += FRAME_DELTA_TIME;
-        // Slerp between the two points makes a curved path rather than a straight line.
-        mPanel.localPosition = Vector3.Slerp(_spos, _epos, t / max_t);
+        // A straight slide: the two points lie on opposite sides of the origin, where Slerp would
+        // swing the panel round an arbitrary axis.
+        mPanel.localPosition = Vector3.Lerp(_spos, _epos, t / max_t);
       }
 
       mPanel.localPosition = _epos;

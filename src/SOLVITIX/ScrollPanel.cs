@@ -273,9 +273,7 @@ namespace SOLVITIX {
 				} else if( pos.y > mContentSize.y - mClipH ) {
 					pos.y -= mBoundLen * 0.05f;
 					mContent.localPosition = pos;
-					// The far edges are matched within 0.01 instead of by sign, so a step that
-					// passes the edge by more than that keeps running past the edge.
-					if(Math.Abs((mContentSize.y - mClipH) - pos.y)< 0.01f) {
+					if( pos.y <= mContentSize.y - mClipH ) {
 						pos.y = mContentSize.y - mClipH;
 						mContent.localPosition = pos;
                         if (null != mOnScroll) mOnScroll(mContent.localPosition);
@@ -295,7 +293,7 @@ namespace SOLVITIX {
 				} else if( pos.x < - (mContentSize.x - mClipW) ) {
 					pos.x += mBoundLen * 0.05f;
 					mContent.localPosition = pos;
-					if( Math.Abs((-(mContentSize.x - mClipW) - pos.x)) < 0.01f ) {
+					if( pos.x >= -(mContentSize.x - mClipW) ) {
 						pos.x = -(mContentSize.x - mClipW);
 						mContent.localPosition = pos;
                         if (null != mOnScroll) mOnScroll(mContent.localPosition);

@@ -56,8 +56,9 @@ namespace SOLVITIX {
             StopAllCoroutines();
             CancelInvoke();
             // During application quit the static instance is kept and OnFree is skipped, so
-            // cleanup code does not run while Unity tears objects down.
-            if (mIsQuit) return;
+            // cleanup code does not run while Unity tears objects down; so is a copy destroyed as
+            // a duplicate in Awake.
+            if (mIsQuit || mInst != this) return;
             mInst = null;
             OnFree();
         }

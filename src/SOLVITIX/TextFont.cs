@@ -67,12 +67,13 @@ namespace SOLVITIX
 
         /// <summary>
         /// Maps the anchor's column to the matching TextAlignment, e.g. UpperLeft gives Left. The
-        /// row only goes to anchor. mAnchor itself is not updated here.
+        /// row only goes to anchor.
         /// </summary>
         public TextAnchor ANCHOR
         {
             set
             {
+                mAnchor = value;
                 TextAlignment talign = TextAlignment.Center;
 
                 switch (value)

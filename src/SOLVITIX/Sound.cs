@@ -375,9 +375,15 @@ namespace SOLVITIX
                         if (last >= 0)
                             name = name.Remove(last);
                         clip.name = name;
-                        // Add would throw if the same path finished loading twice before either
-                        // was cached.
-                        mAudioClips[CLIP_EXTERNAL].Add(_filepath, clip);
+                        // When the same path finished loading twice, the clip cached first is
+                        // played and this copy destroyed.
+                        if (mAudioClips[CLIP_EXTERNAL].ContainsKey(_filepath))
+                        {
+                            Destroy(clip);
+                            clip = mAudioClips[CLIP_EXTERNAL][_filepath];
+                        }
+                        else
+                            mAudioClips[CLIP_EXTERNAL].Add(_filepath, clip);
                         Play(_type, clip, _volume, _loop);
                     }
                     www.Dispose();

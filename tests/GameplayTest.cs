@@ -111,6 +111,21 @@ namespace Tests
 			int t = chain.IndexOf(target);
 			Assert.Contains(queued, chain.Where((b, k) => k == t - 1 || k == t + 1).Select(b => b.COLOR));
 			Assert.Equal(0, Game.SCORE);
+
+			// The head is taken (as a meteor takes it) while the next shot slides in: the shot still joins beside its target.
+			target = Chain()[Target() + 1];
+			eCOLOR_TYPE c = mBullet.COLOR;
+			PaintAround(c);
+			PlayerInput.Touch(360 + 100 * G.CANNON.X, 180);
+			PlayerInput.Move(360 + 100 * target.SELF.position.x, 180);
+			PlayerInput.Release();
+			Wait(() => mBullet.transform.parent.name != "BulletParent", 20);
+			Wait(() => mBullet.transform.parent.name == "BulletParent", 300);
+			Mgr.StartRemoveAnim(Mgr.GetLiveBubble(0));
+			Player.RunFrames(60);
+			chain = Chain();
+			t = chain.IndexOf(target);
+			Assert.Contains(c, chain.Where((b, k) => k == t - 1 || k == t + 1).Select(b => b.COLOR));
 		}
 
 		[Fact]
@@ -168,11 +183,18 @@ namespace Tests
 			PlayerInput.Release();
 			Player.RunFrames(60);
 			Assert.Equal(10, Game.SCORE);
+			var queue = (List<eCOLOR_TYPE>)typeof(Cannon).GetField("mColorLists", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(G.CANNON);
+			List<eCOLOR_TYPE> loaded = queue.ToList();
 			UseItem(2);
-			PlayerInput.Touch(360, 180);
-			PlayerInput.Release();
+			for (int k = 0; k < 2; k++)	// a second press while the bomb flies fires nothing more
+			{
+				PlayerInput.Touch(360, 180);
+				PlayerInput.Release();
+				Player.RunFrames(2);
+			}
 			Player.RunFrames(120);
 			Assert.True(Game.SCORE > 10);
+			Assert.Equal(loaded, queue);
 			int score = Game.SCORE;
 			UseItem(3);
 			Player.RunFrames(200);

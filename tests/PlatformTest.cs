@@ -199,6 +199,14 @@ namespace Tests
 			PlayerInput.Release();
 			Player.RunFrames(3);
 			Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.example.promo", mLog.ToString());
+
+			// The turn list has no banner before stage 5: a tap where it stood opens no link.
+			Click("ButtonMode1");
+			Vector3 p = Camera.main.WorldToScreenPoint(banner.transform.parent.position);
+			PlayerInput.Touch(p.x, p.y);
+			PlayerInput.Release();
+			Player.RunFrames(3);
+			Assert.Single(mLog.ToString().Split('\n'), l => l.Contains("OpenURL:"));
 		}
 
 		[Fact]

@@ -148,6 +148,15 @@ namespace Tests
 		}
 
 		[Fact]
+		public void WithEveryStagePlayedTheLastStageIsTheCurrentOne()
+		{
+			for (int stage = 1; stage <= StageData.MAX_CNT; stage++)
+				PlayerData.SetStageScore(0, stage, 3000);
+			BootToMenu();
+			Assert.Contains("number " + StageData.MAX_CNT + " pulsing stars 3/3", Screen());
+		}
+
+		[Fact]
 		public void TheFirstMenuOfADayGivesTodaysGiftAndShowsItTheSameDayAgainNothing()
 		{
 			KeepClearOfMidnight(60);	// both starts on the day whose gift is read first

@@ -408,16 +408,17 @@ namespace Tests
 		}
 
 		[Theory]
-		[InlineData(0.2f, 3), InlineData(-0.2f, 4)]
-		public void AShotJoinsOnTheSideOfTheMarbleItStrikes(float _dx, int _at)
+		[InlineData(1, 3, 0.2f, 3), InlineData(1, 3, -0.2f, 4)]
+		[InlineData(2, 8, 0f, 8)]	// struck from straight below where the track dips right: ahead, though the marble behind sits higher
+		public void AShotJoinsOnTheSideOfTheMarbleItStrikes(int _stage, int _target, float _dx, int _at)
 		{
-			Play(1, 1);
+			Play(_stage, 1);
 			eCOLOR_TYPE c = mBullet.COLOR;
 			PaintAround(c);
-			Bubble target = Mgr.GetLiveBubble(3);
+			Bubble target = Mgr.GetLiveBubble(_target);
 			Shoot(target.SELF.position.x + _dx);
 			Assert.Equal(c, Mgr.GetLiveBubble(_at).COLOR);
-			Assert.Equal(7 - _at, Chain().IndexOf(target));
+			Assert.Equal(2 * _target + 1 - _at, Chain().IndexOf(target));
 		}
 
 		[Fact]

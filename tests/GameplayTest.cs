@@ -62,12 +62,17 @@ namespace Tests
 		static int Target() { Player.RunFrames(120); Wait(() => Lowest() >= 0, 600); return Lowest(); }
 		static float MidX(int _i) { return (Mgr.GetLiveBubble(_i).SELF.position.x + Mgr.GetLiveBubble(_i + 1).SELF.position.x) * 0.5f; }
 
-		// Press on the launcher, slide to _x, release there; then wait for the shot, its matches and roll-backs to settle.
-		void Shoot(float _x)
+		// Press on the launcher, slide to _x, release there.
+		static void Fire(float _x)
 		{
 			PlayerInput.Touch(360 + 100 * G.CANNON.X, 180);
 			PlayerInput.Move(360 + 100 * _x, 180);
 			PlayerInput.Release();
+		}
+		// Fire at _x, then wait for the shot, its matches and roll-backs to settle.
+		void Shoot(float _x)
+		{
+			Fire(_x);
 			Player.RunFrames(15);
 			Wait(() => mBullet.transform.parent.name == "BulletParent" && !G.CANNON.IsLock && !Mgr.IsBackBubble(), 600);
 			Player.RunFrames(30);
@@ -116,9 +121,7 @@ namespace Tests
 			target = Chain()[Target() + 1];
 			eCOLOR_TYPE c = mBullet.COLOR;
 			PaintAround(c);
-			PlayerInput.Touch(360 + 100 * G.CANNON.X, 180);
-			PlayerInput.Move(360 + 100 * target.SELF.position.x, 180);
-			PlayerInput.Release();
+			Fire(target.SELF.position.x);
 			Wait(() => mBullet.transform.parent.name != "BulletParent", 20);
 			Wait(() => mBullet.transform.parent.name == "BulletParent", 300);
 			Mgr.StartRemoveAnim(Mgr.GetLiveBubble(0));
@@ -338,9 +341,7 @@ namespace Tests
 			eCOLOR_TYPE c = mBullet.COLOR;
 			Assert.Equal(c, Player.Find("Cannon/NextBullet").GetComponent<Bullet>().COLOR);
 			int i = Target();
-			PlayerInput.Touch(360 + 100 * G.CANNON.X, 180);
-			PlayerInput.Move(360 + 100 * MidX(i), 180);
-			PlayerInput.Release();
+			Fire(MidX(i));
 			// Until the shot lands every marble on the track is of its colour: it clears them all, and the
 			// reload finds only the colour that the launcher may not hold a third time in a row.
 			bool done = System.Threading.Tasks.Task.Run(() =>
@@ -378,9 +379,7 @@ namespace Tests
 				if (Shown("PopupContinue/Canvas/Panel")) { Player.RunFrames(60); PlayerInput.Click(Player.Find("ButtonContinue")); Player.RunFrames(5); continue; }
 				if (f % 25 == 0 && Ready())
 				{
-					PlayerInput.Touch(360 + 100 * G.CANNON.X, 180);
-					PlayerInput.Move(360 + 100 * (float)(rnd.NextDouble() * 5 - 2.5), 180);
-					PlayerInput.Release();
+					Fire((float)(rnd.NextDouble() * 5 - 2.5));
 				}
 				Player.RunFrames(5);
 				Assert.DoesNotContain(Mgr.GetComponentsInChildren<Bubble>(true), b => b.COLOR == eCOLOR_TYPE.NONE && b.transform.parent.name != "DeadGroup");

@@ -632,7 +632,7 @@ namespace SOLVITIX
 			// ---------------------------------------------------------------------------
 			// 방향 보정
 			// ---------------------------------------------------------------------------
-			float	fdir		= (float)_dir;
+			float	fdir		= _dir;
 			// Signed advance along the track: a positive DIR pushes forward, a negative one pulls
 			// back, so MOVE_LEN grows or shrinks by SPD each call.
 			MOVE_LEN		   += fdir * _spd;
@@ -736,7 +736,7 @@ namespace SOLVITIX
 		// ================================================================================
 		public		static	Bubble	Make(Transform _parent, BubbleMgr _mgr)
 		{
-			GameObject	obj		= (GameObject) GameObject.Instantiate(ResMgr.Load("Prefab/Bubble"));
+			GameObject	obj		= GameObject.Instantiate(ResMgr.Load("Prefab/Bubble"));
 			obj.tag				= "Bubble";
 			obj.layer			= Game.BUBBLE_LAYER;
 			Bubble		bubble	= obj.GetComponent<Bubble>();
@@ -794,7 +794,7 @@ namespace SOLVITIX
 			if (!IsLive)					return	false;
 
 			// 이동중이었으면 이동 방향, 멈췄으면 시작 방향
-			float	_dir					= (float)DIR;
+			float	_dir					= DIR;
 			// A stopped marble is tested as if it faced forward.
 			if (DIR == 0)					_dir	= 1;
 

@@ -298,7 +298,7 @@ namespace SOLVITIX {
 			if( _bubble.DIR == (int)eBUBBLE_DIR.NONE )
 				dir				= _bubble.GetNextDir( (int)eBUBBLE_DIR.RIGHT );
 			else
-				dir				= _bubble.GetNextDir( (int)_bubble.DIR );
+				dir				= _bubble.GetNextDir( _bubble.DIR );
 			
 			float angle			= Vector2.Angle( dir, _forceDir );
 			// A force pointing more than 90 degrees away from the bubble's next direction is

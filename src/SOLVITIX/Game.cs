@@ -1131,7 +1131,7 @@ namespace SOLVITIX {
 			temp	%= 10;
 
 			if( temp < BubbleColors.Length ) {
-				return BubbleColors[ (int)temp ];
+				return BubbleColors[ temp ];
 			}
 			return BubbleColors[ 0 ];
 		}

@@ -491,7 +491,7 @@ namespace SOLVITIX
 						}
 						UnityEngine.Color color = UnityEngine.Color.white;
 						if (obj.color.a > 0) {
-							color = (UnityEngine.Color32)new UnityEngine.Color32(obj.color.r, obj.color.g, obj.color.b, obj.color.a);
+							color = new UnityEngine.Color32(obj.color.r, obj.color.g, obj.color.b, obj.color.a);
 						}
 
 						// Reads type from data.objs[i] rather than from the local copy, so the
@@ -622,8 +622,8 @@ namespace SOLVITIX
 		}
 		
 		public MapDisp MakeMapDispEditor(float _lineW) {
-			UnityEngine.Transform go = ((UnityEngine.GameObject)UnityEngine.Object.Instantiate(
-				ResMgr.Load("Prefab/MapDisp"))).transform;
+			UnityEngine.Transform go = UnityEngine.Object.Instantiate(
+				ResMgr.Load("Prefab/MapDisp")).transform;
 			go.SetParent(SELF);
 			go.localPosition = UnityEngine.Vector3.zero;
 			go.localScale = UnityEngine.Vector3.one;
@@ -753,7 +753,7 @@ namespace SOLVITIX
 
 		private UnityEngine.GameObject AddPrefab(string _name, UnityEngine.Vector3 _pos, UnityEngine.Vector3 _scale, UnityEngine.Vector3 _rotation, Rot _rot) {
 			// The prefab path is "Prefab/" plus the name stored in the data.
-			UnityEngine.GameObject go = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(ResMgr.Load("Prefab/" + _name));
+			UnityEngine.GameObject go = UnityEngine.Object.Instantiate(ResMgr.Load("Prefab/" + _name));
 			go.name = _name;
 
 			return AddPrefab(go, _pos, _scale, _rotation, _rot);

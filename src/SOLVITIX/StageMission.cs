@@ -180,11 +180,11 @@ namespace SOLVITIX
                         {
                             // Adding 10 relies on each magic colour sitting ten values after its
                             // plain colour in eCOLOR_TYPE.
-                            obj_target.Init ( ( eCOLOR_TYPE ) ( Game.mMakeMarbleColors[ j ]  + 10 ) , string.Empty );
+                            obj_target.Init ( Game.mMakeMarbleColors[ j ]  + 10 , string.Empty );
                         }
                         else
                         {
-                            obj_target.Init( ( eCOLOR_TYPE ) ( Game.mMakeMarbleColors[ j ] + 10 ) , string.Format( "x{0:#,#}" , data.param ) );
+                            obj_target.Init( Game.mMakeMarbleColors[ j ] + 10 , string.Format( "x{0:#,#}" , data.param ) );
                         }
                     }
                 }

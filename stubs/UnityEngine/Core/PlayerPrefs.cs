@@ -30,7 +30,7 @@ namespace UnityEngine
 					using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
 						foreach (JsonProperty kind in doc.RootElement.EnumerateObject())
 							foreach (JsonProperty p in kind.Value.EnumerateObject())
-								sValues[p.Name] = kind.Name == "int" ? p.Value.GetInt32() : kind.Name == "float" ? p.Value.GetSingle() : (object)p.Value.GetString();
+								sValues[p.Name] = kind.Name == "int" ? p.Value.GetInt32() : kind.Name == "float" ? p.Value.GetSingle() : p.Value.GetString();
 				return sValues;
 			}
 		}

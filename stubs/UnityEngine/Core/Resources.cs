@@ -34,7 +34,7 @@ namespace UnityEngine
 			if (wantsPrefab || type == typeof(Object))
 			{
 				GameObject prefab = LoadPrefab(path);
-				if (prefab != null) return type == typeof(GameObject) || type == typeof(Object) ? prefab : (Object)prefab.GetComponent(type);
+				if (prefab != null) return type == typeof(GameObject) || type == typeof(Object) ? prefab : prefab.GetComponent(type);
 				if (wantsPrefab) return null;
 			}
 			if (type == typeof(Object) || typeof(TextAsset).IsAssignableFrom(type))

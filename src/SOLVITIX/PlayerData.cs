@@ -502,8 +502,7 @@ namespace SOLVITIX
                 }
             }
 
-            var max_stage = StageData.MAX_CNT;
-            return max_stage;
+            return StageData.MAX_CNT;
         }
 
         public static void AddAchievement(eACHIEVEMENT_TYPE _type, int _a)

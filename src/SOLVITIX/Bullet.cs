@@ -323,7 +323,7 @@ namespace SOLVITIX {
 
 				Vector2 pos1				= Vector2.zero;
 				Vector2 pos2				= Vector2.zero;
-				int cnt				= Math.CircleIineIntersection( pos.x, pos.y, _bubbleRadius, _x, _sy, _x, _ey, ref pos1, ref pos2 );
+				int cnt				= Math.CircleLineIntersection( pos.x, pos.y, _bubbleRadius, _x, _sy, _x, _ey, ref pos1, ref pos2 );
 				if( cnt == 1 ) {
 					_colPos		= pos1;
 					if( !IsOverlapPoint( _colPos, _objLayer ) ) {
@@ -344,7 +344,7 @@ namespace SOLVITIX {
 					float x1	= _x - _colRadius;
 					float x2	= _x + _colRadius;
 					if( Math.Abs( pos.x - x1 ) < Math.Abs( pos.x - x2 ) ) {
-						cnt				= Math.CircleIineIntersection( pos.x, pos.y, _bubbleRadius, x1, _sy, x1, _ey, ref pos1, ref pos2 );
+						cnt				= Math.CircleLineIntersection( pos.x, pos.y, _bubbleRadius, x1, _sy, x1, _ey, ref pos1, ref pos2 );
 						if( cnt == 1 ) {
 							_colPos		= pos1;
 							if( !IsOverlapPoint( _colPos, _objLayer ) ) {
@@ -361,7 +361,7 @@ namespace SOLVITIX {
 							}
 						}
 					} else {
-						cnt				= Math.CircleIineIntersection( pos.x, pos.y, _bubbleRadius, x2, _sy, x2, _ey, ref pos1, ref pos2 );
+						cnt				= Math.CircleLineIntersection( pos.x, pos.y, _bubbleRadius, x2, _sy, x2, _ey, ref pos1, ref pos2 );
 						if( cnt == 1 ) {
 							_colPos		= pos1;
 							if( !IsOverlapPoint( _colPos, _objLayer ) ) {

@@ -104,7 +104,7 @@ namespace SOLVITIX
 		/// Crossings of the circle (_cx, _cy, _r) with the segment (_x1, _y1)-(_x2, _y2): returns
 		/// 0, 1 or 2 and puts them in _p1 and _p2 in order from the segment's start.
 		/// </summary>
-		public static int CircleIineIntersection(float _cx, float _cy, float _r, float _x1, float _y1, float _x2, float _y2, ref Vector2 _p1, ref Vector2 _p2)
+		public static int CircleLineIntersection(float _cx, float _cy, float _r, float _x1, float _y1, float _x2, float _y2, ref Vector2 _p1, ref Vector2 _p2)
 		{
 			float dx = _x2 - _x1;
 			float dy = _y2 - _y1;

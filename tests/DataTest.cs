@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Issue 3: the tables, texts and the save, through the game's own loaders.</summary>
+	/// <summary>The tables, texts and the save, through the game's own loaders.</summary>
 	public class DataTest : GameTest
 	{
 		[Fact]

@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 5: a stage played from the start, opened as the mode button or the menu opens it (Menu.GoGame -> WNDMgr -> Game),
+	/// A stage played from the start, opened as the mode button or the menu opens it (Menu.GoGame -> WNDMgr -> Game),
 	/// shot with touches at the launcher (screen x = 360 + 100 * world x, y 180).
 	/// </summary>
 	public class GameplayTest : GameTest

@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 6: settings, cloud save, Play Games, shop, support, boot config and the device helpers, played from the menu.
+	/// Settings, cloud save, Play Games, shop, support, boot config and the device helpers, played from the menu.
 	/// The game's requests go through http_proxy: to the game-server stand-in, or to a closed loopback port.
 	/// </summary>
 	public class PlatformTest : GameTest, IDisposable

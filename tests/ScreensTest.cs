@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Issue 4: boot, terms, logo, mode select and the menu, played from the start.</summary>
+	/// <summary>Boot, terms, logo, mode select and the menu, played from the start.</summary>
 	public class ScreensTest : GameTest
 	{
 		static string[] Windows() { return Host.ScreenDump.Windows().ToArray(); }

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Issue 2: the start (host/Program) fed typed commands, as the README runs it.</summary>
+	/// <summary>The start (host/Program) fed typed commands, as the README runs it.</summary>
 	public class StartTest : GameTest
 	{
 		[Fact]

@@ -437,8 +437,7 @@ namespace SOLVITIX
 		}
 		public int GetNextWaypoint(float _moveLen, int _dir, float _spd)
 		{
-			float dir = _dir;
-			_moveLen += dir * _spd;
+			_moveLen += _dir * _spd;
 			int waypoint = 0;
 			GetPosition(_moveLen, ref waypoint);
 			return waypoint;
@@ -2575,11 +2574,10 @@ namespace SOLVITIX
 			Game.Instance.CANNON.IsLock = true;
 			StopProcess();
 			
-			float temp = _cnt;
 			float bubble_size = Bubble.SIZE;
 			// The burn radius is half a marble plus _cnt marbles. With SIZE 1 and _cnt 2, it
 			// reaches 2.5 past each end of the match.
-			float len = bubble_size * 0.5f + temp * bubble_size;
+			float len = bubble_size * 0.5f + _cnt * bubble_size;
 			
 			yield return StartCoroutine(UpdateAnimRedMagic(_matchList, _matchList[_matchList.Count - 1].MOVE_LEN - len, _matchList[0].MOVE_LEN + len));
 		}
@@ -2588,9 +2586,8 @@ namespace SOLVITIX
 			Game.Instance.CANNON.IsLock = true;
 			StopProcess();
 			
-			float temp = _cnt;
 			float bubble_size = Bubble.SIZE;
-			float len = bubble_size * 0.5f + temp * bubble_size;
+			float len = bubble_size * 0.5f + _cnt * bubble_size;
 			
 			yield return StartCoroutine(UpdateAnimRedMagic(new List<Bubble>(), _moveLen - len, _moveLen + len));
 		}

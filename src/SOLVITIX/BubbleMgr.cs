@@ -69,7 +69,7 @@ namespace SOLVITIX
 		public bool IsReady { get; private set; }
 		private float Acceleration { get; set; }
 		private float ForwardSpd { get; set; }
-		private float PushPackSpd { get; set; }
+		private float PushBackSpd { get; set; }
 		private float TotalPushBackLength { get; set; }
 		public int MissionMarbleTerm { get; set; }
 		public eCOLOR_TYPE MissionColor { get; set; }
@@ -165,7 +165,7 @@ namespace SOLVITIX
 			ForwardSpdScale = 1f;
 			Acceleration = 0;
 			ForwardSpd = 0;
-			PushPackSpd = 0;
+			PushBackSpd = 0;
 			TotalPushBackLength = 0f;
 			mInsertBubble = null;
 			mProcessCoroutine = null;
@@ -214,8 +214,8 @@ namespace SOLVITIX
 		{
 			// The warning shows above 80% of capacity. With mMaximumCnt 100, a count of 81 warns
 			// and 80 does not.
-			int non_warring = (int)(mMaximumCnt * 0.8f);
-			return mBubbles.Count > non_warring;
+			int non_warning = (int)(mMaximumCnt * 0.8f);
+			return mBubbles.Count > non_warning;
 		}
 		public float GetWarningForwardSpdScale()
 		{
@@ -662,7 +662,7 @@ namespace SOLVITIX
 			ForwardSpdScale = -1f;
 			Acceleration = 0f;
 			TotalPushBackLength = 0;
-			PushPackSpd = 0;
+			PushBackSpd = 0;
 
 			if (mInsertBubble != null && !mBubbles.Contains(mInsertBubble))
 			{
@@ -895,11 +895,11 @@ namespace SOLVITIX
 				{
 					// When push-back ends, the tail segment resumes forward if it still touches
 					// the start. Otherwise it stops.
-					float move_len = PushPackSpd * FRAME_DELTA_TIME;
+					float move_len = PushBackSpd * FRAME_DELTA_TIME;
 					TotalPushBackLength -= move_len;
-					if (TotalPushBackLength <= 0 || PushPackSpd <= 0f)
+					if (TotalPushBackLength <= 0 || PushBackSpd <= 0f)
 					{
-						PushPackSpd = 0f;
+						PushBackSpd = 0f;
 						TotalPushBackLength = 0f;
 						
 						if (bubble_cnt > 0)
@@ -1073,12 +1073,12 @@ namespace SOLVITIX
 				else
 				{
 					Game.Instance.CANNON.IsLock = true;
-					float move_len = PushPackSpd * FRAME_DELTA_TIME;
+					float move_len = PushBackSpd * FRAME_DELTA_TIME;
 					TotalPushBackLength -= move_len;
-					if (TotalPushBackLength <= 0 || PushPackSpd <= 0f)
+					if (TotalPushBackLength <= 0 || PushBackSpd <= 0f)
 					{
 						Game.Instance.CANNON.IsLock = false;
-						PushPackSpd = 0f;
+						PushBackSpd = 0f;
 						TotalPushBackLength = 0f;
 
 						if (bubble_cnt > 0)
@@ -2337,7 +2337,7 @@ namespace SOLVITIX
 			return ret;
 		}
 		/// <summary>
-		/// Each match adds its own push-back length, but PushPackSpd is set from the speed of the
+		/// Each match adds its own push-back length, but PushBackSpd is set from the speed of the
 		/// last match only. Both use the serial count at the time of the call.
 		/// </summary>
 		private void CheckMatch()
@@ -2378,7 +2378,7 @@ namespace SOLVITIX
 						MoveBackwardBubblesByFront(mBubbles.IndexOf(bubble_next), dir_spd);
 					}
 				}
-				PushPackSpd = dir_spd;
+				PushBackSpd = dir_spd;
 			}
 		}
 		
@@ -2625,7 +2625,7 @@ namespace SOLVITIX
 			int waypoint = 0;
 			Vector3 center = GetPosition(clen, ref waypoint);
 			Vector3 temp_pos = center;
-			List<Vector3> list_forwad = new List<Vector3>();
+			List<Vector3> list_forward = new List<Vector3>();
 			List<Vector3> list_backward = new List<Vector3>();
 			
 			float forwardLen = clen;
@@ -2639,7 +2639,7 @@ namespace SOLVITIX
 					temp_pos = GetPosition(forwardLen, ref waypoint);
 					if (temp_pos.z <= 0)
 					{
-						list_forwad.Add(temp_pos);
+						list_forward.Add(temp_pos);
 					}
 				}
 				
@@ -2659,12 +2659,12 @@ namespace SOLVITIX
 			{
 				list_anims.Add(Game.EFFMGR.PlayEffFire(center));
 			}
-			int cnt = list_forwad.Count;
+			int cnt = list_forward.Count;
 			for (int i = 0; i < cnt; i++)
 			{
-				if (i < list_forwad.Count)
+				if (i < list_forward.Count)
 				{
-					list_anims.Add(Game.EFFMGR.PlayEffFire(list_forwad[i]));
+					list_anims.Add(Game.EFFMGR.PlayEffFire(list_forward[i]));
 				}
 				
 				if (i < list_backward.Count)
@@ -2700,7 +2700,7 @@ namespace SOLVITIX
 			// Marbles inside the range are removed through CheckOtherMagicBubble, so any magic
 			// marbles among them fire their own effects in turn.
 			yield return StartCoroutine(CheckOtherMagicBubble(list_remove, true));
-			list_forwad = null;
+			list_forward = null;
 			list_backward = null;
 			list_anims = null;
 			
@@ -2869,7 +2869,7 @@ namespace SOLVITIX
 				ForwardSpdScale = -1f;
 				Acceleration = 0;
 				TotalPushBackLength = 0;
-				PushPackSpd = 0;
+				PushBackSpd = 0;
 				
 				MoveStartBubbles(-1, 0.6f);
 				yield return new WaitForSecondsRealtime (_val);
@@ -2881,8 +2881,8 @@ namespace SOLVITIX
 			{
 				ForwardSpdScale = 1f;
 				TotalPushBackLength += Bubble.SIZE * _val;
-				PushPackSpd = GetForwardMoveBaseSpd();
-				MoveStartBubbles(-1, PushPackSpd);
+				PushBackSpd = GetForwardMoveBaseSpd();
+				MoveStartBubbles(-1, PushBackSpd);
 				yield return null;
 			}
 		}

@@ -2524,7 +2524,7 @@ namespace SOLVITIX
 			{
 				SndMgr.PlayEff(eSOUND_TYPE.FX_PURPLE_MAGIC, false);
 			}
-			yield return new WaitForSecondsRealtime (0.15f);
+			yield return new WaitForSecondsRealtime (EffMgr.ANIM_MAGIC_BUBBLE_ENABLE_LENGTH);
 		}
 		private IEnumerator UpdateAnimMagicBubble(List<Bubble> _matchList, eCOLOR_TYPE _color, int _magicCnt)
 		{
@@ -2738,7 +2738,7 @@ namespace SOLVITIX
 			StopProcess();
 			StopBubbles();
 			
-			const float WAIT_SEC = 0.417f;
+			const float WAIT_SEC = EffMgr.ANIM_THUNDER_LENGTH;
 
 			// Each bolt is a rotated rectangle, 30 long and just under one marble wide. Step 1
 			// gives one horizontal bolt, step 2 a cross, and step 3 or more adds both diagonals.

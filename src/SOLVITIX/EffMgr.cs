@@ -1026,9 +1026,9 @@ namespace SOLVITIX
         public AnimParticle PlayEffStoneExplosion(Vector3 _pos)
         {
             _pos.z = 0.0f;
-            AnimParticle effResult = GetEffStoneExplosion();
-            effResult.Play(_pos);
-            return effResult;
+            AnimParticle effStoneExplosion = GetEffStoneExplosion();
+            effStoneExplosion.Play(_pos);
+            return effStoneExplosion;
         }
 
         public void StopEffStoneExplosion()
@@ -1075,9 +1075,9 @@ namespace SOLVITIX
         public ChainCombo PlayEffChainCombo(int _combo, int _score, Vector3 _pos)
         {
             _pos.z = 0.0f;
-            ChainCombo effResult = GetEffChainCombo();
-            effResult.Play(_combo, _score, _pos);
-            return effResult;
+            ChainCombo effChainCombo = GetEffChainCombo();
+            effChainCombo.Play(_combo, _score, _pos);
+            return effChainCombo;
         }
 
         public void StopEffChainCombo()

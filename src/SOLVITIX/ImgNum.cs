@@ -190,19 +190,19 @@ namespace SOLVITIX {
 			Vector3 pos = Vector3.zero;
 
 			int tmpLengthOffset = 0;
-			float offsetMagnitute = (mSize.x + _xoffset) * 0.01f;
+			float offsetMagnitude = (mSize.x + _xoffset) * 0.01f;
 
 			if (_dispType == eDISP_TYPE.PLUS)
 			{
 				tmpLengthOffset = 1;
-				xx += offsetMagnitute;
+				xx += offsetMagnitude;
 				length += 1;
 				mSpriteRenderers[0].sprite = mSpritePlus;
 			}
 			else if (_dispType == eDISP_TYPE.MULTIPLY)
 			{
 				tmpLengthOffset = 1;
-				xx += offsetMagnitute;
+				xx += offsetMagnitude;
 				length += 1;
 				mSpriteRenderers[0].sprite = mSpriteMultiply;
 			}
@@ -238,12 +238,12 @@ namespace SOLVITIX {
 				if (_str[i - tmpLengthOffset] == ',')
 				{
 					mSpriteRenderers[i].sprite = mSpriteComma;
-					xx += offsetMagnitute * 0.5f;
+					xx += offsetMagnitude * 0.5f;
 				}
 				else
 				{
 					mSpriteRenderers[i].sprite = mSpriteNums[num];
-					xx += offsetMagnitute;
+					xx += offsetMagnitude;
 				}
 			}
 

@@ -210,15 +210,15 @@ namespace SOLVITIX
 
 		private UnityEngine.Vector3[][][] GetPoints() {
 			MapDisp[] disps = GetMapDispEditors();
-			UnityEngine.Vector3[][][] gnls = new UnityEngine.Vector3[disps.Length][][];
+			UnityEngine.Vector3[][][] points = new UnityEngine.Vector3[disps.Length][][];
 			for (int i = 0; i < disps.Length; i++) {
 				List<List<UnityEngine.Vector3>> src = disps[i].GetPoints();
-				gnls[i] = new UnityEngine.Vector3[src.Count][];
+				points[i] = new UnityEngine.Vector3[src.Count][];
 				for (int j = 0; j < src.Count; j++) {
-					gnls[i][j] = src[j].ToArray();
+					points[i][j] = src[j].ToArray();
 				}
 			}
-			return gnls;
+			return points;
 		}
 
 		/* データ出力 */
@@ -348,18 +348,18 @@ namespace SOLVITIX
 			// Ways/MapDisps
 			data.line_w = (int)(mLineWidth * BG_Z);
 
-			UnityEngine.Vector3[][][] gnls = GetPoints();
-			data.ways = new Pt[gnls.Length][][];
-			for (int i = 0; i < gnls.Length; i++) {
-				data.ways[i] = new Pt[gnls[i].Length][];
-				for (int j = 0; j < gnls[i].Length; j++) {
-					data.ways[i][j] = new Pt[gnls[i][j].Length];
-					for (int k = 0; k < gnls[i][j].Length; k++) {
-						work = gnls[i][j][k].x * BG_Z;
+			UnityEngine.Vector3[][][] points = GetPoints();
+			data.ways = new Pt[points.Length][][];
+			for (int i = 0; i < points.Length; i++) {
+				data.ways[i] = new Pt[points[i].Length][];
+				for (int j = 0; j < points[i].Length; j++) {
+					data.ways[i][j] = new Pt[points[i][j].Length];
+					for (int k = 0; k < points[i][j].Length; k++) {
+						work = points[i][j][k].x * BG_Z;
 						data.ways[i][j][k].x = UnityEngine.Mathf.RoundToInt(work);
-						work = gnls[i][j][k].y * BG_Z;
+						work = points[i][j][k].y * BG_Z;
 						data.ways[i][j][k].y = UnityEngine.Mathf.RoundToInt(work);
-						work = gnls[i][j][k].z * BG_Z;
+						work = points[i][j][k].z * BG_Z;
 						data.ways[i][j][k].z = UnityEngine.Mathf.RoundToInt(work);
 					}
 				}

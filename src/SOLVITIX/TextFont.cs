@@ -239,8 +239,8 @@ namespace SOLVITIX
                 int nWholeLen = strWholeText.Length;
 
                 List<string> texts = new List<string>();
-                List<int> texts2Index = new List<int>();
-                List<string> texts2 = new List<string>();
+                List<int> tagsIndex = new List<int>();
+                List<string> tags = new List<string>();
 
                 // Counts the position in the final output. It includes tags and inserted newlines,
                 // so each recorded offset is where its tag belongs once the wrapped lines are
@@ -261,11 +261,11 @@ namespace SOLVITIX
                             // COLOR TAG
                             if (i + 7 < nWholeLen && strWholeText.Substring(i, 7) == "<color=")
                             {
-                                texts2.Add(strWholeText.Substring(i, nSubLength));
+                                tags.Add(strWholeText.Substring(i, nSubLength));
                                 // Tags are recorded in source order and inserted in ascending
                                 // offset order. Each insertion then lands after every earlier tag,
                                 // which keeps the offsets valid.
-                                texts2Index.Add(nTotalLength);
+                                tagsIndex.Add(nTotalLength);
                                 nTotalLength += nSubLength;
                                 i += nSubLength - 1;
                                 continue;
@@ -273,8 +273,8 @@ namespace SOLVITIX
                             //SIZE TAG
                             else if (i + 6 < nWholeLen && strWholeText.Substring(i, 6) == "<size=")
                             {
-                                texts2.Add(strWholeText.Substring(i, nSubLength));
-                                texts2Index.Add(nTotalLength);
+                                tags.Add(strWholeText.Substring(i, nSubLength));
+                                tagsIndex.Add(nTotalLength);
                                 nTotalLength += nSubLength;
                                 i += nSubLength - 1;
                                 continue;
@@ -282,8 +282,8 @@ namespace SOLVITIX
                             //BOLD TAG
                             else if (i + 3 < nWholeLen && strWholeText.Substring(i, 3) == "<b>")
                             {
-                                texts2.Add(strWholeText.Substring(i, nSubLength));
-                                texts2Index.Add(nTotalLength);
+                                tags.Add(strWholeText.Substring(i, nSubLength));
+                                tagsIndex.Add(nTotalLength);
                                 nTotalLength += nSubLength;
                                 i += nSubLength - 1;
                                 continue;
@@ -291,8 +291,8 @@ namespace SOLVITIX
                             //END TAG
                             else if (i + 2 < nWholeLen && strWholeText.Substring(i, 2) == "</")
                             {
-                                texts2.Add(strWholeText.Substring(i, nSubLength));
-                                texts2Index.Add(nTotalLength);
+                                tags.Add(strWholeText.Substring(i, nSubLength));
+                                tagsIndex.Add(nTotalLength);
                                 nTotalLength += nSubLength;
                                 i += nSubLength - 1;
                                 continue;
@@ -338,9 +338,9 @@ namespace SOLVITIX
                     mStringBuilder.Append(texts[i]);
                 }
 
-                for (int i = 0; i < texts2Index.Count; i++)
+                for (int i = 0; i < tagsIndex.Count; i++)
                 {
-                    mStringBuilder.Insert(texts2Index[i], texts2[i]);
+                    mStringBuilder.Insert(tagsIndex[i], tags[i]);
                 }
 
                 string strFinalText = mStringBuilder.ToString();

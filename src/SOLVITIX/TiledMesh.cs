@@ -98,10 +98,10 @@ namespace SOLVITIX
             float tileOffX = _imgW / _atlasW;
             float tileOffY = _imgH / _atlasH;
 
-            Vector3[] vertics = _mesh.vertices;
-            Vector2[] uv = new Vector2[vertics.Length];
+            Vector3[] vertices = _mesh.vertices;
+            Vector2[] uv = new Vector2[vertices.Length];
 
-            for (int i = 0; i < vertics.Length; i++)
+            for (int i = 0; i < vertices.Length; i++)
             {
                 uv[i].Set((_mesh.uv[i].x * tileSizeX) + (tileOffX * _xindex),
                 (_mesh.uv[i].y * tileSizeY) + (tileOffY * _yindex));

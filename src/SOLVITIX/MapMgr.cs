@@ -85,8 +85,7 @@ namespace SOLVITIX
 		public string mLineTextureName = "road01";
 
 		private void Awake() {
-			UnityEngine.Transform self = transform;
-			SELF = self;
+			SELF = transform;
 			
 			mMainCam = UnityEngine.Camera.main;
 
@@ -268,7 +267,7 @@ namespace SOLVITIX
 				work = t.localEulerAngles.z * BG_Z;
 				data.bg.rotation.z = UnityEngine.Mathf.RoundToInt(work);
 
-				UnityEngine.Color32 color = (UnityEngine.Color32)Background.color;
+				UnityEngine.Color32 color = Background.color;
 				data.bg.color.r = color.r;
 				data.bg.color.g = color.g;
 				data.bg.color.b = color.b;
@@ -301,7 +300,7 @@ namespace SOLVITIX
 					if (sr != null && sr.sprite != null) {
 						obj.name = sr.sprite.name;
 					}
-					UnityEngine.Color32 color = (UnityEngine.Color32)(sr != null ? sr.color : tk.color);
+					UnityEngine.Color32 color = sr != null ? sr.color : tk.color;
 					obj.color.r = color.r;
 					obj.color.g = color.g;
 					obj.color.b = color.b;

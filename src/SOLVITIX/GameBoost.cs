@@ -158,11 +158,11 @@ namespace SOLVITIX {
 			IsError = false;
 			REWARD_GOLD = 0;
 			
-			CSRequest MReq = new CSRequest();
-			MReq.gid  = GAME_ID;
-			MReq.csid = PlayerData.USER_ID;
+			CSRequest request = new CSRequest();
+			request.gid  = GAME_ID;
+			request.csid = PlayerData.USER_ID;
 
-			string data = JsonUtility.ToJson(MReq);
+			string data = JsonUtility.ToJson(request);
 			data = Util.Base64Encoding(data);
 
 			using (WWW www = new WWW( CS_URL + data ))
@@ -205,13 +205,13 @@ namespace SOLVITIX {
 
 								for(int i = 0 ; i < items.Count ; i++ )
 								{
-									List<System.Object> indi = (List<System.Object>)items[i];
+									List<System.Object> pair = (List<System.Object>)items[i];
 
-									string itemKey  = indi[0].ToString();
+									string itemKey  = pair[0].ToString();
 
 									if( itemKey.Equals("gold") )
 									{
-										int gold = int.Parse( indi[1].ToString() );
+										int gold = int.Parse( pair[1].ToString() );
 										REWARD_GOLD += gold;
 										PlayerData.AddGold(gold);
 										PlayerData.Save();

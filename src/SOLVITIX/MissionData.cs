@@ -13,7 +13,7 @@ namespace SOLVITIX
             progress = _progress;
         }
 
-        public static eMISSION_TYPE CovertType(string _name)
+        public static eMISSION_TYPE ConvertType(string _name)
         {
             if (_name == "NONE" || _name == "0")
             {

@@ -32,13 +32,13 @@ namespace SOLVITIX {
         {
             // Instance may find this very component through FindObjectOfType. Any other copy of T
             // is destroyed, so only the first survives and runs OnInit.
-            T gb = Instance;
-            if (gb != GetComponent<T>())
+            T inst = Instance;
+            if (inst != GetComponent<T>())
             {
                 Destroy(gameObject);
                 return;
             }
-            mInst = gb;
+            mInst = inst;
             name = typeof(T).ToString();
             if (Application.isPlaying)
             {

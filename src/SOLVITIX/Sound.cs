@@ -10,7 +10,7 @@ namespace SOLVITIX
     public class Sound : Singleton<Sound>
     {
         // 볼륨
-        static float mBmgVolume = 1.0f;
+        static float mBgmVolume = 1.0f;
 
         static float mEffVolume = 1.0f;
 
@@ -31,7 +31,7 @@ namespace SOLVITIX
         {
             get
             {
-                return mBmgVolume;
+                return mBgmVolume;
             }
         }
         public static float EFF_VOLUME
@@ -106,17 +106,17 @@ namespace SOLVITIX
         /// </summary>
         public void SetBgmVolume(float _volume)
         {
-            mBmgVolume = _volume;
+            mBgmVolume = _volume;
             // Clamped to 0 through 1 and applied to every music source, including ones playing at
             // a custom volume.
-            if (mBmgVolume <= 0)
-                mBmgVolume = 0;
-            else if (mBmgVolume >= 1)
-                mBmgVolume = 1;
+            if (mBgmVolume <= 0)
+                mBgmVolume = 0;
+            else if (mBgmVolume >= 1)
+                mBgmVolume = 1;
 
             for (int i = 0; i < mAudioSources[TYPE_BGM].Count; i++)
             {
-                mAudioSources[TYPE_BGM][i].volume = mBmgVolume;
+                mAudioSources[TYPE_BGM][i].volume = mBgmVolume;
             }
         }
 

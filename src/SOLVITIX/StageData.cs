@@ -103,11 +103,11 @@ namespace SOLVITIX
             // Only mission types above NONE and up to TERM are kept, giving zero to two missions.
             if (_data.STAGE_ID > 0)
             {
-                var m_type = MissionData.CovertType(_data.MISSION_TYPE1);
+                var m_type = MissionData.ConvertType(_data.MISSION_TYPE1);
                 if (m_type > eMISSION_TYPE.NONE && m_type <= eMISSION_TYPE.TERM)
                     datas.Add(new MissionData(m_type, _data.MISSION_PARAM1, 0));
 
-                m_type = MissionData.CovertType(_data.MISSION_TYPE2);
+                m_type = MissionData.ConvertType(_data.MISSION_TYPE2);
                 if (m_type > eMISSION_TYPE.NONE && m_type <= eMISSION_TYPE.TERM)
                     datas.Add(new MissionData(m_type, _data.MISSION_PARAM2, 0));
             }

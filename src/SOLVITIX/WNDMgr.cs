@@ -72,10 +72,10 @@ namespace SOLVITIX
 
 		void Start()
 		{
-			int dpi = EventSystem.current.pixelDragThreshold;
+			int threshold = EventSystem.current.pixelDragThreshold;
 			// The drag threshold scales with screen density relative to 160 dpi but never drops
 			// below its default, e.g. 10 px at 320 dpi becomes 20.
-			EventSystem.current.pixelDragThreshold = Mathf.Max(dpi, (int)(dpi * Screen.dpi / 160.0f));
+			EventSystem.current.pixelDragThreshold = Mathf.Max(threshold, (int)(threshold * Screen.dpi / 160.0f));
 
 			SetState(mState);
 		}

@@ -45,7 +45,7 @@ namespace SOLVITIX
         TERM,
 
         /// <summary>
-        /// Last name MissionData.CovertType parses.
+        /// Last name MissionData.ConvertType parses.
         /// </summary>
         STONE_CLEAR,
 

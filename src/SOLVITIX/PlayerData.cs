@@ -196,8 +196,7 @@ namespace SOLVITIX
 
             if (CFile.IsExistFile(FILE_NAME))
             {
-                var data_src = CFile.Read(FILE_NAME);
-                string json_src = data_src;
+                string json_src = CFile.Read(FILE_NAME);
 
                 var data = JsonUtility.FromJson<Data>(json_src);
                 int cnt = (int)eITEM_TYPE.MAX;
@@ -276,8 +275,7 @@ namespace SOLVITIX
 
         public static void Save()
         {
-            var json_src = JsonUtility.ToJson(mData);
-            string json = json_src;
+            string json = JsonUtility.ToJson(mData);
 
             CFile.Write(FILE_NAME, json);
         }

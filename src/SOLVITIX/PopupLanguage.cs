@@ -58,8 +58,7 @@ namespace SOLVITIX
 
                 LanguageButton button = btn_obj.GetComponent<LanguageButton>();
 
-                System.Action<int>  func = new System.Action<int>(ClickButton);
-                button.Set(i, false, func);
+                button.Set(i, false, ClickButton);
 
                 mButtons.Add(button);
             }
@@ -72,7 +71,7 @@ namespace SOLVITIX
         {
             // Only marks the choice and previews the title; the text table is loaded when the
             // popup closes.
-            PlayerData.LANGUAGE = (eLANGUAGE_TYPE)((byte)_id + 1);
+            PlayerData.LANGUAGE = (eLANGUAGE_TYPE)(_id + 1);
 
             for (int i = 0; i < mButtons.Count; i++)
             {

@@ -66,7 +66,6 @@ namespace SOLVITIX
       // 이펙트
       float t = 0.0f;
       float max_t = 0.1f;
-      Color color = Color.white;
 
       while (t < max_t)
       {

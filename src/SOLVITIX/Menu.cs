@@ -260,13 +260,13 @@ namespace SOLVITIX
             if (idxCurr > 4)
             {
                 if (bannerPos < 0)
-                    mScrollY = CROSS_BANNER_HEIGHT + ((idxCurr - 1) / 4 * 1.72f);
+                    mScrollY = CROSS_BANNER_HEIGHT + ((idxCurr - 1) / 4 * SCROLL_CELL_HEIGHT);
                 else
-                    mScrollY = CROSS_BANNER_HEIGHT + (bannerPos * 1.72f);
+                    mScrollY = CROSS_BANNER_HEIGHT + (bannerPos * SCROLL_CELL_HEIGHT);
             }
 
             Vector2 v2 = mScrollPanel.mContentSize;
-            v2.y = CROSS_BANNER_HEIGHT + (j * 1.72f);
+            v2.y = CROSS_BANNER_HEIGHT + (j * SCROLL_CELL_HEIGHT);
             mScrollPanel.mContentSize = v2;
 
             // This forces the next scroll callback to recompute which items are active.
@@ -764,7 +764,7 @@ namespace SOLVITIX
 
         private void ChangeMode(int _mode)
         {
-            if (_mode == 0)
+            if (_mode == Game.MODE_NORMAL)
             {
                 mTopBackgrounds[0].SetActive(true);
                 mTopBackgrounds[1].SetActive(false);

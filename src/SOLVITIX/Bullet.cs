@@ -142,7 +142,7 @@ namespace SOLVITIX {
 			mAnimatorMagicBg.Play( "ef_itemready01" );
 			mAnimatorMagicBg.SetInteger( "State", 1 );
 		}
-		public void StartAnimMagicEnbled() {
+		public void StartAnimMagicEnabled() {
 			mMagicEnable.SetActive( true );
 			// Restarts the clip from its first frame on every layer even if it is already playing.
 			mAnimatorMagicEnable.Play( "ef_itemready00", -1, 0 );
@@ -200,13 +200,13 @@ namespace SOLVITIX {
 								Vector2 tempColPos		= self_pos;
 								if( IsCollisionBubble( bubble, bubble_radius, col_radius, obj_layer, self_pos.x, self_pos.y - bubble_radius, self_pos.y + bubble_radius, ref overlapForward, ref overlapBack, ref tempColPos ) ) {
 									Vector2 dis			= self_pos - bubble_pos;
-									float sqrt			= dis.sqrMagnitude;
+									float sqrDistance	= dis.sqrMagnitude;
 
 									// Keeps the bubble nearest to the shot centre; sqrMagnitude is
 									// enough for comparison and avoids a square root.
-									if( obj == null || sqrt < prev_distance ) {
+									if( obj == null || sqrDistance < prev_distance ) {
 										obj				= bubble;
-										prev_distance	= sqrt;
+										prev_distance	= sqrDistance;
 										isOverlapFront	= overlapForward;
 										isOverlapBack	= overlapBack;
 

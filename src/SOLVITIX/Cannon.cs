@@ -519,11 +519,11 @@ namespace SOLVITIX
                         continue;
                     }
 
-                    bool isAngle = false;
-                    bool isWall = false;
+                    bool isFront = false;
+                    bool isBack = false;
                     Vector2 point = start;
 
-                    bool isCollision = Bullet.IsCollisionBubble(obj, half, r, layerMask, start.x, start.y, mScreenMax.y, ref isAngle, ref isWall, ref point);
+                    bool isCollision = Bullet.IsCollisionBubble(obj, half, r, layerMask, start.x, start.y, mScreenMax.y, ref isFront, ref isBack, ref point);
 
                     if (isCollision && point.y < ylen)
                     {
@@ -614,7 +614,7 @@ namespace SOLVITIX
                 if (_isAni)
                 {
                     mBullet.StartAnimMagicIcon();
-                    mBullet.StartAnimMagicEnbled();
+                    mBullet.StartAnimMagicEnabled();
                     mAnimParticle = Game.EFFMGR.PlayEffCreation(mBullet.COLOR, mBullet.SELF.position, mBullet.SELF);
                     if (ecolor == eCOLOR_TYPE.RAINBOW)
                     {

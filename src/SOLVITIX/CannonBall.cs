@@ -52,10 +52,10 @@ namespace SOLVITIX
 							// has already passed.
 							if (bubble.SELF.position.y >= self_pos.y)
 							{
-								bool is_left = false;
-								bool is_right = false;
+								bool is_front = false;
+								bool is_back = false;
 								// Bubbles reported as overlapping the object layer are skipped.
-								if (bubble.IsOverlap(obj_layer, ref is_left, ref is_right) == false)
+								if (bubble.IsOverlap(obj_layer, ref is_front, ref is_back) == false)
 								{
 									remove_list.Add(bubble);
 								}

@@ -110,7 +110,7 @@ namespace SOLVITIX {
 		public static EffMgr EFFMGR {
 			get { return mInst.mEffMgr; }
 		}
-		public static int	MAX_MABLE_COLOR {
+		public static int	MAX_MARBLE_COLOR {
 			get { return BALANCE_DATA.m_MakeMarbleMaxColor; }
 		}
 		public static Dictionary<eCOLOR_TYPE, Sprite>	BUBBLE_MAGIC_ICONS {
@@ -489,8 +489,8 @@ namespace SOLVITIX {
 				} else {
 					// Turn mode cycles through the gear colour table every 50 stages. Stages 1–50
 					// use entry 0, 51–100 use entry 1, and stage 251 wraps back to entry 0.
-					int cnt = ((STAGE-1) / TURN_MODE_GEAR_COLOR_CHANGE_OFFSET) % TURN_MODE_GEAR_COLORS.Length;
-					mMapMgr.LoadByData( text.text, BALANCE_DATA.LINE_WIDTH * 0.01f, MODE, Util.GetColor( (int)TURN_MODE_GEAR_COLORS[cnt] ) );
+					int idx = ((STAGE-1) / TURN_MODE_GEAR_COLOR_CHANGE_OFFSET) % TURN_MODE_GEAR_COLORS.Length;
+					mMapMgr.LoadByData( text.text, BALANCE_DATA.LINE_WIDTH * 0.01f, MODE, Util.GetColor( (int)TURN_MODE_GEAR_COLORS[idx] ) );
 				}
 				// The map text asset is unloaded right after parsing, because LoadByData has
 				// already consumed its contents.
@@ -518,10 +518,10 @@ namespace SOLVITIX {
 		}
 		
 		public static eCOLOR_TYPE GetRandomColor() {
-			// GetRand is given MAX_MABLE_COLOR - 1 as the upper bound. The per-stage max colour
+			// GetRand is given MAX_MARBLE_COLOR - 1 as the upper bound. The per-stage max colour
 			// count therefore restricts picks to the first entries of mMakeMarbleColors, in the
 			// order they were added in OnInit.
-			int idx	= Math.GetRand( 0, MAX_MABLE_COLOR - 1 );
+			int idx	= Math.GetRand( 0, MAX_MARBLE_COLOR - 1 );
 			return mMakeMarbleColors[ idx ];
 		}
 
@@ -530,7 +530,7 @@ namespace SOLVITIX {
 			bool	isSet = false;
 			// This loops until it finds a colour that is still on the track. If none of the
 			// allowed colours remain, the first draw is taken.
-			bool	isNone	= !mMakeMarbleColors.GetRange( 0, MAX_MABLE_COLOR ).Exists( mBubbleMgr.IsExistColor );
+			bool	isNone	= !mMakeMarbleColors.GetRange( 0, MAX_MARBLE_COLOR ).Exists( mBubbleMgr.IsExistColor );
 			while( false == isSet ) {
 				ret	= GetRandomColor();
 				if( isNone || mBubbleMgr.IsExistColor( ret ) ) {
@@ -1263,7 +1263,7 @@ namespace SOLVITIX {
 					if( eMISSION_TYPE.MARBLE == data.type ) {
 						mTargetGroups[ 0 ].SetActive( true );
 						
-						int	len	= MAX_MABLE_COLOR;
+						int	len	= MAX_MARBLE_COLOR;
 						for( int i = 0; i < len; ++i ) {
 							obj	= GetMissionObj( i );
 							obj.IsActive	= true;
@@ -1281,7 +1281,7 @@ namespace SOLVITIX {
 					} else if( eMISSION_TYPE.MARBLE_MAGIC == data.type ) {
 						mTargetGroups[ 0 ].SetActive( true );
 						
-						int	len	= MAX_MABLE_COLOR;
+						int	len	= MAX_MARBLE_COLOR;
 						for( int i = 0; i < len; ++i ) {
 							obj	= GetMissionObj( i );
 							obj.IsActive	= true;

@@ -29,7 +29,7 @@ namespace SOLVITIX
     /// </summary>
     /// <param name="_title"></param>
     /// <param name="_msg"></param>
-    public void Set(int _idx, string _title, string _msg , Sprite _goldengeer , Sprite[] _target_icon)
+    public void Set(int _idx, string _title, string _msg , Sprite _goldenGear , Sprite[] _target_icon)
     {
       mTextTitle.TEXT = _title;
       mTextMsg.TEXT = _msg;
@@ -125,7 +125,7 @@ namespace SOLVITIX
       }
       else if (_idx == 12)
       {
-        mIcons[0].sprite = _goldengeer;
+        mIcons[0].sprite = _goldenGear;
         mIcons[0].SetNativeSize();
         mIcons[0].transform.localPosition = new Vector3(0, 0, 0);
       }

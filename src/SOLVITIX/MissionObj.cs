@@ -74,7 +74,7 @@ namespace SOLVITIX
 
         /// <summary>
         /// Sprite names are built as a base number plus colour offset, e.g. a barrier with offset 2
-        /// shows "target_icon14". _idx wraps at Game.MAX_MABLE_COLOR, so Game.mMakeMarbleColors
+        /// shows "target_icon14". _idx wraps at Game.MAX_MARBLE_COLOR, so Game.mMakeMarbleColors
         /// must hold at least that many entries.
         /// </summary>
         IEnumerator UpdateBubbleColor ( int _idx , eCOLOR_TYPE _ecolor)
@@ -98,7 +98,7 @@ namespace SOLVITIX
                 yield return new WaitForSecondsRealtime( 2f );
                 _idx++;
 
-                if ( _idx >= Game.MAX_MABLE_COLOR )
+                if ( _idx >= Game.MAX_MARBLE_COLOR )
                 {
                     _idx = 0;
                 }

@@ -142,7 +142,7 @@ namespace SOLVITIX
                 {
                     mGroups[ 0 ].SetActive( true );
 
-                    int nMarbleColorMaxCnt    = Game.MAX_MABLE_COLOR;
+                    int nMarbleColorMaxCnt    = Game.MAX_MARBLE_COLOR;
                     // Marble goals show every marble colour at half spacing, e.g. 5 colours give x
                     // = -1.5 to 1.5 in 0.75 steps; only the last icon carries the count.
                     sx          = ( nMarbleColorMaxCnt - 1 ) * - 0.375f;
@@ -167,7 +167,7 @@ namespace SOLVITIX
                 {
                     mGroups[ 0 ].SetActive( true );
 
-                    int MarbleColorMaxCnt = Game.MAX_MABLE_COLOR;
+                    int MarbleColorMaxCnt = Game.MAX_MARBLE_COLOR;
                     sx          = ( MarbleColorMaxCnt - 1 ) * - 0.375f;
 
                     for ( int j = 0 ; j < MarbleColorMaxCnt ; j++ )

@@ -71,8 +71,7 @@ namespace SOLVITIX
 			// ---------------------------------------------------------------------------
 			// 크기에 맞게 조정
 			// ---------------------------------------------------------------------------
-			float	s	= OBJ_SCALE;
-			mGroup.localScale		= s * Vector3.one;
+			mGroup.localScale		= OBJ_SCALE * Vector3.one;
 
 			mMesh					= mSphere.GetComponent<MeshFilter>().mesh;
 			mImgTypeTran			= mImgType.transform;

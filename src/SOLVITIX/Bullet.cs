@@ -85,7 +85,7 @@ namespace SOLVITIX {
 		public void SetSize( float _size ) {
 			// Scale is relative to 0.64 world units, so a size of 0.32 gives a scale of 0.5 and
 			// 1.28 gives 2.
-			float scale			= ( _size / 0.64f );
+			float scale			= ( _size / Bubble.SPHERE_SIZE );
 			mGroup.localScale	= Vector3.one * scale;
 		}
 

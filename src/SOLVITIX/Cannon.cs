@@ -676,7 +676,7 @@ namespace SOLVITIX
             {
                 // Button i is bound to item type i+1. SetItemButtonCnt relies on the reverse
                 // mapping, type−1, so button order must match the enum order from 1.
-                eITEM_TYPE etype = (eITEM_TYPE)(byte)(i+1);
+                eITEM_TYPE etype = (eITEM_TYPE)(i+1);
                 mItemButtons[i].Set(etype, PlayerData.GetItemCnt(etype), ClickItemButton);               
             }
             HideItemButton();

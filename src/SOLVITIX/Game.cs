@@ -304,7 +304,7 @@ namespace SOLVITIX {
 
 
 			// 세이브 텍스쳐의 순서 문제로 인해
-			mSaveLine.transform.localPosition	= new Vector3( 0, 0, 80 );
+			mSaveLine.transform.localPosition	= new Vector3( 0, 0, MapMgr.LINE_Z );
 			
 
 
@@ -1290,9 +1290,9 @@ namespace SOLVITIX {
 								// Adding 10 turns a basic colour into its magic variant.
 								// GetBubbleColor relies on the same layout when it takes the value
 								// modulo 10.
-								obj.Init( (eCOLOR_TYPE)((int)mMakeMarbleColors[ i ] + 10), string.Empty );
+								obj.Init( mMakeMarbleColors[ i ] + 10, string.Empty );
 							} else {
-								obj.Init( (eCOLOR_TYPE)((int)mMakeMarbleColors[ i ] + 10), string.Format( "x{0:#,#}", data.param ) );
+								obj.Init( mMakeMarbleColors[ i ] + 10, string.Format( "x{0:#,#}", data.param ) );
 							}
 							mMissionObjs.Add( obj );
 						}

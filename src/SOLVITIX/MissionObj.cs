@@ -68,8 +68,7 @@ namespace SOLVITIX
         /// </summary>
         private     int     GetColorIndex ( eCOLOR_TYPE _ecolor )
         {
-            int nIndex      = ( int )_ecolor;
-            return nIndex - 1;
+            return ( int )_ecolor - 1;
         }
 
         /// <summary>
